@@ -121,7 +121,7 @@ public class ConnectController : MonoBehaviour {
 
 		System.Action<bool, string> Result = new System.Action<bool, string>((bool bResultWithError, string sData) =>{
 			if(bResultWithError) {
-				ShowMessage(response.error);
+				ShowMessage(sData);
 				loadingPanel.SetActive(false);
 			}
 			else{

@@ -102,13 +102,12 @@ public class NumeroTacometro : MonoBehaviour {
                     if (fLerpValue > contPos.localPosition.y)
                     {
                         fLerpValue = fLerpValue - (distElem * iNumObjs);
-                        if (instant)
-                        {
-                            contPos.localPosition = new Vector2(contPos.localPosition.x, fLerpValue);
-                        }
                     }
-                    // An instant set only moves the wheel when the target wraps; otherwise the
-                    // position is left as it is.
+                    // An instant set moves the wheel straight to the target.
+                    if (instant)
+                    {
+                        contPos.localPosition = new Vector2(contPos.localPosition.x, fLerpValue);
+                    }
                     bLerping = !instant;
                 }
             }
@@ -121,10 +120,10 @@ public class NumeroTacometro : MonoBehaviour {
                     if (fLerpValue > contPos.localPosition.y)
                     {
                         fLerpValue = fLerpValue - (distElem * iNumObjs);
-                        if (instant)
-                        {
-                            contPos.localPosition = new Vector2(contPos.localPosition.x, fLerpValue);
-                        }
+                    }
+                    if (instant)
+                    {
+                        contPos.localPosition = new Vector2(contPos.localPosition.x, fLerpValue);
                     }
                     
                     bLerping = !instant;

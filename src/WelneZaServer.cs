@@ -120,12 +120,12 @@ public class WelneZaServer : MonoBehaviour
 
     public void SendGaugeCreate(int idVehicle, int idGauge, string name, int Km, long time, int idGaugeType)
     {
-        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example//Vehicle/" + idVehicle + "/Gauge");
+        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example/Vehicle/" + idVehicle + "/Gauge");
     }
 
     public void SendGaugeUpdate(int idVehicle, int idGauge, string name, int Km, long time, int idGaugeType)
     {
-        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example//Vehicle/" + idVehicle + "/Gauge/" + idGauge);
+        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example/Vehicle/" + idVehicle + "/Gauge/" + idGauge);
     }
 
     private void SendGaugeURL(int idGauge, string name, int Km, long time, int idGaugeType, string URL)
