@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Linq;
+using PlayerStandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Drives the player as its commands do, on a data folder of the test's own.</summary>
+static class App
+{
+    public static string NewDataFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "welneza-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dir);
+        Globals.SetDebugging(false);
+        LocalNotification.CancelAllNotifications();
+        return dir;
+    }
+
+    /// <summary>A first start on a new data folder, through the tutorial to the dashboard.</summary>
+    public static void FirstVehicle(int type = 1, string name = "mi auto")
+    {
+        NewDataFolder();
+        Player.Start();
+        Do("click Terminos", "click Comenzar", "click Vehiculos/" + type, "type Nombre " + name, "press FechaCompra/Dia", "click Continuar");
+        Assert.Equal(Scenes.dashboard, Player.Scene);
+        // On the first start no vehicle is chosen yet: the user picks it in the vehicles row.
+        Do("click SelecVehiculo/" + name.ToUpper());
+    }
+
+    public static void Do(params string[] lines)
+    {
+        foreach (var line in lines) Assert.Equal(string.Empty, Player.Do(line));
+    }
+
+    public static string Id(string path) { return Player.Find(path).id.ToString(); }
+
+    public static DataService Db() { return new DataService("welneza.sqlite"); }
+
+    public static Vehicles Vehicle(string name) { return Db().GetVehicles().Single(v => v.Name == name); }
+}
