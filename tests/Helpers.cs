@@ -41,3 +41,31 @@ static class App
 
     public static Vehicles Vehicle(string name) { return Db().GetVehicles().Single(v => v.Name == name); }
 }
+
+static class Scene
+{
+    public static T[] All<T>() where T : class
+    {
+        return PlayerLoop.Roots().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
+    }
+
+    /// <summary>A dashboard gauge (or, under ContainerHice, a maintenance gauge) by its name.</summary>
+    public static Tacometro Gauge(string name, string container = "Tacos")
+    {
+        return All<Tacometro>().First(t => t.GetName() == name && t.transform.parent.name != "Scroll" && Under(t.gameObject, container));
+    }
+
+    static bool Under(GameObject g, string name)
+    {
+        for (var t = g.transform; t != null; t = t.parent) if (t.gameObject.name == name) return true;
+        return false;
+    }
+
+    public static void Click(Component c) { App.Do("click #" + c.gameObject.id); }
+
+    public static GameObject AddVehicleSlot()
+    {
+        var slot = All<AgregarAuto>().FirstOrDefault(a => a.enabled);
+        return slot == null ? null : slot.gameObject;
+    }
+}

@@ -177,7 +177,7 @@ namespace PlayerStandIn
             {
                 if (image.sprite != null) sb.Append(" [image " + image.sprite.name + "]");
                 Color32 c = image.color;
-                if (c.r != 255 || c.g != 255 || c.b != 255 || c.a != 255) sb.Append(" [color " + c + "]");
+                if (c.ToString() != "#FFFFFF" && (image.sprite != null || c.ToString() != Background())) sb.Append(" [color " + c + "]");
                 if (image.fillAmount < 1) sb.Append(" [fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             }
             if (button != null && visible || toggle != null)
@@ -189,10 +189,17 @@ namespace PlayerStandIn
             return sb.ToString();
         }
 
+        static string Background()
+        {
+            var background = GameObject.FindGameObjectWithTag("Background");
+            return background == null ? string.Empty : ((Color32)background.GetComponent<Image>().color).ToString();
+        }
+
         static bool IsLabel(GameObject g)
         {
-            var parent = g.transform.parent;
-            return parent != null && (parent.GetComponent<Button>() != null || parent.GetComponent<Toggle>() != null);
+            for (var parent = g.transform.parent; parent != null; parent = parent.parent)
+                if (parent.GetComponent<Button>() != null || parent.GetComponent<Toggle>() != null) return true;
+            return false;
         }
 
         /// <summary>The entry nearest the wheel's centre, as CalcularValor finds it.</summary>
