@@ -69,3 +69,57 @@ static class Scene
         return slot == null ? null : slot.gameObject;
     }
 }
+
+/// <summary>The server replacement, started once on a free loopback port and reached as a proxy.</summary>
+static class Remote
+{
+    static readonly string url = Start();
+    static int next;
+
+    static string Start()
+    {
+        var app = ApiServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        app.StartAsync().Wait();
+        return app.Urls.First();
+    }
+
+    public static void Use() { Environment.SetEnvironmentVariable("http_proxy", url); }
+
+    public static string NewEmail() { return "user" + (++next) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@mail.example"; }
+
+    /// <summary>What the server keeps for the account the app is logged in with.</summary>
+    public static System.Collections.Generic.List<object> Vehicles()
+    {
+        var server = GameObject.FindGameObjectWithTag("Dashboard").GetComponent<WelneZaServer>();
+        using (var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { Proxy = new System.Net.WebProxy(url) }))
+        {
+            var response = http.PostAsync("http://api.welneza.example/Sync", new System.Net.Http.StringContent("{\"ApiKey\":\"" + server.GetToken() + "\"}")).Result;
+            var answer = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(response.Content.ReadAsStringAsync().Result);
+            Assert.Equal(0L, answer["Code"]);
+            return (System.Collections.Generic.List<object>)answer["Data"];
+        }
+    }
+
+    /// <summary>Runs an action and gives back the activation hash the server printed meanwhile.</summary>
+    public static string MailedHash(Action action)
+    {
+        var output = Console.Out;
+        var captured = new StringWriter();
+        Console.SetOut(captured);
+        try { action(); }
+        finally { Console.SetOut(output); }
+        string line = captured.ToString().Split('\n').LastOrDefault(l => l.Contains("hash="));
+        return line == null ? null : line.Substring(line.IndexOf("hash=") + 5).Trim();
+    }
+
+    public static string Register(string email, string password = "secreto")
+    {
+        return MailedHash(() => App.Do("click Header/Cuenta", "click PanelLogin/Registrarme", "type PanelRegistro/Email " + email,
+            "type PanelRegistro/Password " + password, "type PanelRegistro/Confirmar " + password, "click PanelRegistro/Registrarme"));
+    }
+
+    public static void Login(string email, string password)
+    {
+        App.Do("click Header/Cuenta", "type PanelLogin/Email " + email, "type PanelLogin/Password " + password, "click PanelLogin/Conectar");
+    }
+}

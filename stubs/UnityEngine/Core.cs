@@ -99,18 +99,19 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
         public T[] GetComponents<T>() where T : class { return components.OfType<T>().ToArray(); }
 
+        /// <summary>Depth first, this object first whatever its state, then the active children.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : class
         {
             var list = new List<T>();
-            Collect(list, includeInactive);
+            Collect(list, true, includeInactive);
             return list.ToArray();
         }
 
-        void Collect<T>(List<T> list, bool includeInactive) where T : class
+        void Collect<T>(List<T> list, bool root, bool includeInactive) where T : class
         {
-            if (!includeInactive && !active) return;
+            if (!root && !includeInactive && !active) return;
             list.AddRange(components.OfType<T>());
-            foreach (var child in transform.children) child.gameObject.Collect(list, includeInactive);
+            foreach (var child in transform.children) child.gameObject.Collect(list, false, includeInactive);
         }
 
         public T GetComponentInChildren<T>() where T : class { return GetComponentsInChildren<T>().FirstOrDefault(); }
