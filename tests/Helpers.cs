@@ -35,7 +35,17 @@ static class App
         foreach (var line in lines) Assert.Equal(string.Empty, Player.Do(line));
     }
 
-    public static string Id(string path) { return Player.Find(path).id.ToString(); }
+    /// <summary>What the program printed while the action ran.</summary>
+    public static string Output(Action action)
+    {
+        var output = Console.Out;
+        var captured = new StringWriter();
+        Console.SetOut(captured);
+        try { action(); }
+        finally { Console.SetOut(output); }
+        return captured.ToString();
+    }
+
 
     public static DataService Db() { return new DataService("welneza.sqlite"); }
 
@@ -103,12 +113,7 @@ static class Remote
     /// <summary>Runs an action and gives back the activation hash the server printed meanwhile.</summary>
     public static string MailedHash(Action action)
     {
-        var output = Console.Out;
-        var captured = new StringWriter();
-        Console.SetOut(captured);
-        try { action(); }
-        finally { Console.SetOut(output); }
-        string line = captured.ToString().Split('\n').LastOrDefault(l => l.Contains("hash="));
+        string line = App.Output(action).Split('\n').LastOrDefault(l => l.Contains("hash="));
         return line == null ? null : line.Substring(line.IndexOf("hash=") + 5).Trim();
     }
 

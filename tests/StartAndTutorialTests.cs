@@ -36,7 +36,8 @@ public class StartAndTutorialTests
         Assert.Contains("Bullet2: [bullet on]", Player.Show());
 
         Assert.Equal("not clickable\n", Player.Do("click Comenzar"));
-        App.Do("click Terminos", "click VerTerminos", "click Comenzar");
+        Assert.Contains("OpenURL: http://www.vehicle-care.example/terms.html", App.Output(() => App.Do("click VerTerminos")));
+        App.Do("click Terminos", "click Comenzar");
         Assert.Equal(Scenes.tutorialAltaVehiculo, Player.Scene);
     }
 

@@ -47,7 +47,7 @@ namespace ApiServer
             JsonObject body;
             try { body = JsonNode.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync()) as JsonObject ?? new JsonObject(); }
             catch (JsonException) { body = new JsonObject(); }
-            string[] path = context.Request.Path.Value.Trim('/').Split('/', StringSplitOptions.RemoveEmptyEntries);
+            string[] path = context.Request.Path.Value.Substring(1).Split('/');
             JsonObject answer;
             lock (accounts) answer = Answer(context.Request.Method, path, body, KeyOf(context, body));
             Console.WriteLine(context.Request.Method + " " + context.Request.Host + context.Request.Path + " -> " + answer["Code"]);
@@ -72,8 +72,7 @@ namespace ApiServer
 
         static JsonObject Answer(string method, string[] path, JsonObject body, string key)
         {
-            if (path.Length == 0) return Result(BAD_REQUEST, "Dirección desconocida");
-            switch (path[0])
+                        switch (path[0])
             {
                 case "Signup": return Signup(body);
                 case "Login": return Login(body);

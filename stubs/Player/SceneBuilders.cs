@@ -169,38 +169,24 @@ namespace PlayerStandIn
             var dashboard = dashboardGo.AddComponent<Dashboard>();
             dashboardGo.AddComponent<WelneZaServer>();
 
-            dashboard.goTaco = PlayerLoop.Prefab(Gauge("Taco", true));
-            dashboard.goAddTaco = PlayerLoop.Prefab(AddGauge());
+            dashboard.goTaco = PlayerLoop.Prefab(Gauge<Tacometro>("Taco", true));
+            dashboard.goAddTaco = PlayerLoop.Prefab(Gauge<TacometroNew>("TacoNuevo", true, "png/Tacometro/tac_mas", "AGREGAR MEDIDOR"));
             dashboard.goAuto = PlayerLoop.Prefab(VehicleButton());
             dashboard.goTacoMantenimiento = PlayerLoop.Prefab(MaintenanceGauge());
         }
 
         /// <summary>Gauge images by index: 2 the fill, 3 the backing, 4 the icon.</summary>
-        static GameObject Gauge(string name, bool button)
+        static GameObject Gauge<T>(string name, bool button, string icon = null, string label = "") where T : MonoBehaviour, new()
         {
             var go = Go(name);
             Img(go);
             if (button) go.AddComponent<Button>();
-            go.AddComponent<Tacometro>();
+            go.AddComponent<T>();
             Img(Go("Borde", go));
             Img(Go("Relleno", go));
             Img(Go("Fondo", go));
-            Img(Go("Icono", go));
-            Label(go, string.Empty, true, "Nombre");
-            return go;
-        }
-
-        static GameObject AddGauge()
-        {
-            var go = Go("TacoNuevo");
-            Img(go);
-            go.AddComponent<Button>();
-            go.AddComponent<TacometroNew>();
-            Img(Go("Borde", go));
-            Img(Go("Relleno", go));
-            Img(Go("Fondo", go));
-            Img(Go("Icono", go), "png/Tacometro/tac_mas");
-            Label(go, "AGREGAR MEDIDOR");
+            Img(Go("Icono", go), icon);
+            Label(go, label, true, "Nombre");
             return go;
         }
 
@@ -224,7 +210,7 @@ namespace PlayerStandIn
             Img(go);
             go.AddComponent<Button>();
             go.AddComponent<TacoMantenimiento>();
-            Gauge("Taco", false).transform.SetParent(go.transform);
+            Gauge<Tacometro>("Taco", false).transform.SetParent(go.transform);
             Btn(go, "Marca", null, false);
             var undo = Btn(go, "Deshacer", "DESHACER", false);
             undo.GetComponent<Image>().raycastTarget = false;
