@@ -59,7 +59,8 @@ public class StartAndTutorialTests
         var gauges = App.Db().GetTacos(vehicle.IDVehicle).Select(t => t.Name).OrderBy(n => n);
         Assert.Equal(App.Db().GetTacoPresetsFromVehicleType(2).Select(p => p.Name).OrderBy(n => n), gauges);
         Assert.All(App.Db().GetTacos(vehicle.IDVehicle), t => Assert.Equal(vehicle.PurchaseDate, t.LastThresholdTime));
-        App.Do("click SelecVehiculo/MI MOTO");
+        Assert.Contains("PanelTutorial: [button]", Player.Show());
+        App.Do("click PanelTutorial", "click SelecVehiculo/MI MOTO");
         string show = Player.Show();
         Assert.Contains("NombreAutoActual: \"MI MOTO\"", show);
         Assert.Contains("\"PAGAR SEGURO\"", show);
