@@ -140,6 +140,12 @@ public class ConnectTests
         Assert.Equal("MI AUTO", ((Dictionary<string, object>)Remote.Vehicles().Single())["Name"]);
         Assert.Empty(App.Db().GetUnSyncedVehicles());
 
+        App.Do("click BotonMantenimiento");
+        Scene.Click(Scene.Gauge("VTV", "ContainerHice").transform.parent);
+        App.Do("click Footer/Confirmar", "wait 1");
+        var vtv = ((List<object>)((Dictionary<string, object>)Remote.Vehicles().Single())["Gauges"]).Cast<Dictionary<string, object>>().Single(g => (string)g["Name"] == "VTV");
+        Assert.Single((List<object>)vtv["MaintenanceHistory"]);
+
         int id = App.Vehicle("MI AUTO").IDVehicle;
         App.Db().SaveKms(id, 4321);
         Player.Start();
