@@ -173,7 +173,7 @@ namespace PlayerStandIn
             else if (selectable != null && button == null) sb.Append(selectable.interactable ? " [bullet on]" : " [bullet off]");
             if (scroll != null && scroll.content != null && scroll.content.GetComponent<NumeroTacometro>() != null)
                 sb.Append(" [wheel " + WheelValue(scroll.content) + (scroll.enabled ? "" : " locked") + "]");
-            if (image != null && image.enabled && button == null || image != null && image.enabled && button != null)
+            if (image != null && image.enabled)
             {
                 if (image.sprite != null) sb.Append(" [image " + image.sprite.name + "]");
                 Color32 c = image.color;

@@ -16,12 +16,11 @@ namespace Facebook.Unity
         string RawResult { get; }
         IDictionary<string, object> ResultDictionary { get; }
     }
-    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface ILoginResult : IResult { }
     public interface IGraphResult : IResult { }
 
     public class AccessToken
     {
-        public string UserId { get; internal set; }
         public static AccessToken CurrentAccessToken { get; internal set; }
     }
 
@@ -29,7 +28,6 @@ namespace Facebook.Unity
     {
         public string RawResult { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; }
-        public AccessToken AccessToken { get; set; }
     }
 
     public static class FB
@@ -50,10 +48,8 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             var profile = MiniJSON.Json.Deserialize(Profile) as Dictionary<string, object>;
-            object id = null;
-            if (profile != null) profile.TryGetValue("id", out id);
-            AccessToken.CurrentAccessToken = profile == null ? null : new AccessToken { UserId = id == null ? string.Empty : id.ToString() };
-            var result = new Result { RawResult = profile == null ? "{\"cancelled\":true}" : "{}", AccessToken = AccessToken.CurrentAccessToken };
+            AccessToken.CurrentAccessToken = profile == null ? null : new AccessToken();
+            var result = new Result { RawResult = profile == null ? "{\"cancelled\":true}" : "{}" };
             if (callback != null) callback(result);
         }
 

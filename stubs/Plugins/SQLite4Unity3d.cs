@@ -29,7 +29,7 @@ namespace SQLite4Unity3d
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class SQLiteConnection : IDisposable
+    public class SQLiteConnection
     {
         readonly SQLite.SQLiteConnection connection;
 
@@ -62,7 +62,5 @@ namespace SQLite4Unity3d
             connection.RunInTransaction(() => { foreach (var o in objects) count += Insert(o); });
             return count;
         }
-
-        public void Dispose() { connection.Dispose(); }
     }
 }

@@ -38,12 +38,6 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static void Destroy(Object o)
-        {
-            GameObject go = o is Component c ? c.gameObject : o as GameObject;
-            if (go != null) go.DestroyTree(); else if (!ReferenceEquals(o, null)) o.destroyed = true;
-        }
-
         public static void DontDestroyOnLoad(Object o)
         {
             GameObject go = o is Component c ? c.gameObject : o as GameObject;
@@ -241,7 +235,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return parent_ == null ? localPosition : parent_.position + localPosition; }
-            set { localPosition = parent_ == null ? value : value - parent_.position; }
         }
     }
 
@@ -337,8 +330,6 @@ namespace UnityEngine
             if (!c.Done) PlayerLoop.coroutines.Add(c);
             return c;
         }
-
-        public void StopAllCoroutines() { PlayerLoop.coroutines.RemoveAll(c => c.owner == this); }
     }
 
     /// <summary>

@@ -84,7 +84,6 @@ namespace UnityEngine
         {
             if (Values.Remove(key)) File.WriteAllText(loadedPath, JsonSerializer.Serialize(values));
         }
-        public static void Save() { }
     }
 
     public static class Debug

@@ -127,7 +127,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler;
         public bool isError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         UnityWebRequest(string url, string method, byte[] body, string contentType, bool download)
         {
@@ -156,7 +155,6 @@ namespace UnityEngine.Networking
             Web.Send(method, url, uploadHandler == null ? null : uploadHandler.data, headers).ContinueWith(t =>
             {
                 var r = t.Result;
-                responseCode = r.code;
                 error = r.error;
                 isError = r.code == 0 && r.error != null;
                 if (downloadHandler != null) downloadHandler.data = r.body;
