@@ -51,6 +51,7 @@ public class ServerCallTests
         System.Action<bool, string> keep = (error, data) => answers.Add(error ? "error " + data : data);
         string url = "http://api.welneza.example/Vehicle/" + id;
         server.StartCoroutine(server.GET(url, keep));
+        App.Do("wait 0.5");
         server.StartCoroutine(server.PUT(url, "{\"Name\":\"PUESTO\",\"Gauges\":[]}", keep));
         App.Do("wait 0.5");
         server.StartCoroutine(server.PUT(url, Encoding.UTF8.GetBytes("{\"Name\":\"OTRA VEZ\"}"), keep));
