@@ -42,11 +42,11 @@ namespace UnityEngine
                 string path = url.StartsWith("jar:") ? url.Substring("jar:file://".Length).Replace("!/", "/") : url.Substring("file://".Length);
                 var r = new Result();
                 try { r.body = File.ReadAllBytes(path); } catch (Exception e) { r.error = e.Message; }
-                return Task.FromResult(r);
+                done(r);
+                return;
             }
-            var task = SendHttp(Client, method, url, body, headers);
+            var task = SendHttp(Client, method, url, body, headers).ContinueWith(t => done(t.Result), TaskContinuationOptions.ExecuteSynchronously);
             lock (PlayerLoop.pending) PlayerLoop.pending.Add(task);
-            return task;
         }
 
         static async Task<Result> SendHttp(HttpClient http, string method, string url, byte[] body, IDictionary<string, string> headers)
@@ -87,7 +87,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            Web.Send(postData == null ? "GET" : "POST", url, postData, headers).ContinueWith(t => result = t.Result, TaskContinuationOptions.ExecuteSynchronously);
+            Web.Send(postData == null ? "GET" : "POST", url, postData, headers, r => result = r);
         }
 
         public bool isDone { get { return result != null; } }
@@ -152,14 +152,13 @@ namespace UnityEngine.Networking
             var op = new AsyncOperation();
             if (uploadHandler != null && uploadHandler.contentType != null && !headers.ContainsKey("Content-Type"))
                 headers["Content-Type"] = uploadHandler.contentType;
-            Web.Send(method, url, uploadHandler == null ? null : uploadHandler.data, headers).ContinueWith(t =>
+            Web.Send(method, url, uploadHandler == null ? null : uploadHandler.data, headers, r =>
             {
-                var r = t.Result;
                 error = r.error;
                 isError = r.code == 0 && r.error != null;
                 if (downloadHandler != null) downloadHandler.data = r.body;
                 op.done = true;
-            }, TaskContinuationOptions.ExecuteSynchronously);
+            });
             return op;
         }
 
