@@ -90,7 +90,7 @@ public class ConnectController : MonoBehaviour {
 	IEnumerator ActivateAccount(string sHash, string password){
 		WaitingForServer("ACTIVANDO CUENTA");
 
-		WWW response = TPserver.ActivateAccount(sHash, password, "http://app.example/ValidateEmail");
+		WWW response = TPserver.ActivateAccount(sHash, password, "https://app.example/ValidateEmail");
 		yield return new WaitUntil(()=> response != null && response.isDone);
 		if(response.error == null){
 			Dictionary<string, object> oResponse = new Dictionary<string, object>();
@@ -156,7 +156,7 @@ public class ConnectController : MonoBehaviour {
 			}
 		});
 
-		StartCoroutine(TPserver.POST2("http://app.example/Login", TPserver.getLoginJSON(mail, password), Result));
+		StartCoroutine(TPserver.POST2("https://app.example/Login", TPserver.getLoginJSON(mail, password), Result));
 	}		
 
 	//Metodo que busca el mail ingresado en el server y en caso de existir envia un mail para poder cambiar la contraseña.
@@ -461,7 +461,7 @@ public class ConnectController : MonoBehaviour {
             WaitingForServer("CONECTANDO");	//Establece mensaje de sincronizacion.
 
 			WWW res = null;
-			res = TPserver.RegisterURL(sEmail, string.Empty, string.Empty, "http://app.example/FacebookLogin", sFacebookId, iAgeGroupMin, iAgeGroupMax, sFN, sLN, sSex);
+			res = TPserver.RegisterURL(sEmail, string.Empty, string.Empty, "https://app.example/FacebookLogin", sFacebookId, iAgeGroupMin, iAgeGroupMax, sFN, sLN, sSex);
 
 			yield return new WaitUntil(()=> res != null && res.isDone);
 			if(res.error != null){

@@ -94,7 +94,7 @@ public class Dashboard : MonoBehaviour {
         Debug.Log("FacebookSilentLogin");
         string fbData = PlayerPrefs.GetString("Key_FBData");
         string[] splitData = fbData.Split('#');
-        res = TPserver.RegisterURL(splitData[0], string.Empty, string.Empty, "http://api.service.example/FacebookLogin", splitData[1], int.Parse(splitData[2]), int.Parse(splitData[3]), splitData[4], splitData[5], splitData[6]);
+        res = TPserver.RegisterURL(splitData[0], string.Empty, string.Empty, "https://api.service.example/FacebookLogin", splitData[1], int.Parse(splitData[2]), int.Parse(splitData[3]), splitData[4], splitData[5], splitData[6]);
         yield return new WaitUntil(() => res != null && res.isDone);
         if (res.error != null)
         {
@@ -153,7 +153,7 @@ public class Dashboard : MonoBehaviour {
             }
         };
         string dataGET = TPserver.getLoginJSON(mail, password);
-        StartCoroutine(TPserver.POST2("http://api.service.example/Login", dataGET, callbackSilentLogin));
+        StartCoroutine(TPserver.POST2("https://api.service.example/Login", dataGET, callbackSilentLogin));
     }
 
     void GetDBData()
@@ -334,13 +334,13 @@ public class Dashboard : MonoBehaviour {
             };
             if (v.Deleted == 1)
             {
-                StartCoroutine(TPserver.POST2("http://api.service.example/Vehicle/" + v.IDVehicle + "/Remove", "{}", callback));
+                StartCoroutine(TPserver.POST2("https://api.service.example/Vehicle/" + v.IDVehicle + "/Remove", "{}", callback));
             }
             else
             {
                 string vehJSON = TPserver.getVehicleJSON(v.IDVehicle);
                 Debug.Log("UPDATE/CREATE: chunk: " + vehJSON);
-                StartCoroutine(TPserver.POST2("http://api.service.example/Vehicle", vehJSON, callback));
+                StartCoroutine(TPserver.POST2("https://api.service.example/Vehicle", vehJSON, callback));
             }
 	    }
 	}

@@ -25,7 +25,7 @@ public class WelneZaServer : MonoBehaviour
 
 	public void SendMaintenance(int idGauge, int currentKm, long milliseconds)
 	{
-		SendMaintenanceURL(idGauge, currentKm, milliseconds, "http://api.welneza.example/Maintenance");
+		SendMaintenanceURL(idGauge, currentKm, milliseconds, "https://api.welneza.example/Maintenance");
 	}
 
     private void SendMaintenanceURL(int idGauge, int currentKm, long milliseconds, string URL)
@@ -50,7 +50,7 @@ public class WelneZaServer : MonoBehaviour
 
     public WWW Register(string email, string password, string confirmPassword)
     {
-        return RegisterURL(email, password, confirmPassword, "http://api.welneza.example/Signup");
+        return RegisterURL(email, password, confirmPassword, "https://api.welneza.example/Signup");
     }
 
     public WWW RegisterURL(string email, string password, string confirmPassword, string URL, string sFacebookId = "", int iAgeGroupMin = 1, int iAgeGroupMax = 100,
@@ -115,17 +115,17 @@ public class WelneZaServer : MonoBehaviour
         dictionary.Add("Email", email);
 
         string str = MiniJSON.Json.Serialize(dictionary);
-        return POST("http://api.welneza.example/ResetPassword/" + email, str);
+        return POST("https://api.welneza.example/ResetPassword/" + email, str);
     }
 
     public void SendGaugeCreate(int idVehicle, int idGauge, string name, int Km, long time, int idGaugeType)
     {
-        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example/Vehicle/" + idVehicle + "/Gauge");
+        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "https://api.welneza.example/Vehicle/" + idVehicle + "/Gauge");
     }
 
     public void SendGaugeUpdate(int idVehicle, int idGauge, string name, int Km, long time, int idGaugeType)
     {
-        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "http://api.welneza.example/Vehicle/" + idVehicle + "/Gauge/" + idGauge);
+        SendGaugeURL(idGauge, name, Km, time, idGaugeType, "https://api.welneza.example/Vehicle/" + idVehicle + "/Gauge/" + idGauge);
     }
 
     private void SendGaugeURL(int idGauge, string name, int Km, long time, int idGaugeType, string URL)
@@ -432,7 +432,7 @@ public class WelneZaServer : MonoBehaviour
             WWW www = null;
             if (veh.TryGetValue("Id", out iVID))
             {
-                www = POST("http://api.welneza.example/Vehicle/" + iVID, MiniJSON.Json.Serialize(veh));
+                www = POST("https://api.welneza.example/Vehicle/" + iVID, MiniJSON.Json.Serialize(veh));
                 StartCoroutine(WaitForRequest(www));
 
                 Debug.Log("WelneZaServer oVehicles Id: " + iVID.ToString());
@@ -460,7 +460,7 @@ public class WelneZaServer : MonoBehaviour
         oPostData.Add("ApiKey", sSessionToken);
         oPostData.Add("LastSync", lastSync);
 
-        WWW str = POST("http://api.welneza.example/Sync", MiniJSON.Json.Serialize(oPostData));
+        WWW str = POST("https://api.welneza.example/Sync", MiniJSON.Json.Serialize(oPostData));
         yield return new WaitUntil(() => str != null && str.isDone);
 
         if (str.error != null)

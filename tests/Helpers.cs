@@ -83,17 +83,25 @@ static class Scene
 /// <summary>The server replacement, started once on a free loopback port and reached as a proxy.</summary>
 static class Remote
 {
+    static readonly string certificate = Path.Combine(Path.GetTempPath(), "welneza-tests", Guid.NewGuid().ToString("N") + ".pem");
     static readonly string url = Start();
     static int next;
 
     static string Start()
     {
-        var app = ApiServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        Directory.CreateDirectory(Path.GetDirectoryName(certificate));
+        var app = ApiServer.Server.Build(new[] { "--urls", "http://127.0.0.1:0", "--Cert", certificate });
         app.StartAsync().Wait();
-        return app.Urls.First();
+        // Kestrel names the address https, but a proxy is first spoken to in plain HTTP.
+        return "http://" + new Uri(app.Urls.First()).Authority;
     }
 
-    public static void Use() { Environment.SetEnvironmentVariable("http_proxy", url); }
+    /// <summary>The app reaches the server through it as a proxy, trusting its certificate.</summary>
+    public static void Use()
+    {
+        Environment.SetEnvironmentVariable("http_proxy", url);
+        Environment.SetEnvironmentVariable("SSL_CERT_FILE", certificate);
+    }
 
     public static string NewEmail() { return "user" + (++next) + "-" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@mail.example"; }
 
@@ -101,13 +109,11 @@ static class Remote
     public static System.Collections.Generic.List<object> Vehicles()
     {
         var server = GameObject.FindGameObjectWithTag("Dashboard").GetComponent<WelneZaServer>();
-        using (var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { Proxy = new System.Net.WebProxy(url) }))
-        {
-            var response = http.PostAsync("http://api.welneza.example/Sync", new System.Net.Http.StringContent("{\"ApiKey\":\"" + server.GetToken() + "\"}")).Result;
-            var answer = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(response.Content.ReadAsStringAsync().Result);
-            Assert.Equal(0L, answer["Code"]);
-            return (System.Collections.Generic.List<object>)answer["Data"];
-        }
+        var response = new WWW("https://api.welneza.example/Sync", System.Text.Encoding.UTF8.GetBytes("{\"ApiKey\":\"" + server.GetToken() + "\"}"), null);
+        while (!response.isDone) System.Threading.Thread.Sleep(10);
+        var answer = (System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(response.text);
+        Assert.Equal(0L, answer["Code"]);
+        return (System.Collections.Generic.List<object>)answer["Data"];
     }
 
     /// <summary>Runs an action and gives back the activation hash the server printed meanwhile.</summary>

@@ -49,7 +49,7 @@ public class ServerCallTests
 
         var answers = new List<string>();
         System.Action<bool, string> keep = (error, data) => answers.Add(error ? "error " + data : data);
-        string url = "http://api.welneza.example/Vehicle/" + id;
+        string url = "https://api.welneza.example/Vehicle/" + id;
         server.StartCoroutine(server.GET(url, keep));
         App.Do("wait 0.5");
         server.StartCoroutine(server.PUT(url, "{\"Name\":\"PUESTO\",\"Gauges\":[]}", keep));

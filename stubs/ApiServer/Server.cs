@@ -1,11 +1,17 @@
 // Replacement of the account and backup server that WelneZaServer, ConnectController and Dashboard
-// post to. It is reached as an HTTP proxy, so each request keeps the path the scripts wrote. It keeps
+// post to. It is reached as an HTTP proxy: each CONNECT tunnel carries HTTPS with a certificate made
+// at start for the hosts the scripts name, so each request keeps the path the scripts wrote. It keeps
 // accounts and each account's vehicles in memory; every answer comes from what was posted:
 // {"Code": 0, "Data": ...} on success, another Code with a Message on failure.
+using System.Buffers;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Connections;
 
 namespace ApiServer
 {
@@ -27,13 +33,59 @@ namespace ApiServer
         static readonly ConcurrentDictionary<string, Account> accounts = new ConcurrentDictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
         static readonly ConcurrentDictionary<string, Account> hashes = new ConcurrentDictionary<string, Account>();
 
+        static readonly string[] hosts = { "api.welneza.example", "api.service.example", "app.example" };
+
+        /// <summary>The certificate is written to the setting Cert (a PEM file; by default in the temporary
+        /// folder): a client trusts the server by trusting that file.</summary>
         public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.ClearProviders();
+            var certificate = Certificate();
+            string file = builder.Configuration["Cert"] ?? Path.Combine(Path.GetTempPath(), "welneza-server.pem");
+            File.WriteAllText(file, certificate.ExportCertificatePem());
+            Console.WriteLine("certificate: " + file);
+            builder.WebHost.ConfigureKestrel(kestrel => kestrel.ConfigureEndpointDefaults(listen =>
+            {
+                listen.Use(next => connection => Tunnel(connection, next));
+                listen.UseHttps(certificate);
+            }));
             var app = builder.Build();
             app.Run(Handle);
             return app;
+        }
+
+        static X509Certificate2 Certificate()
+        {
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            var request = new CertificateRequest("CN=" + hosts[0], key, HashAlgorithmName.SHA256);
+            var names = new SubjectAlternativeNameBuilder();
+            foreach (var host in hosts) names.AddDnsName(host);
+            request.CertificateExtensions.Add(names.Build());
+            using var certificate = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+        }
+
+        /// <summary>Takes the proxy's CONNECT and answers it; what follows in the tunnel is TLS.</summary>
+        static async Task Tunnel(ConnectionContext connection, ConnectionDelegate next)
+        {
+            var input = connection.Transport.Input;
+            while (true)
+            {
+                var read = await input.ReadAsync();
+                string head = Encoding.ASCII.GetString(read.Buffer.ToArray());
+                int end = head.IndexOf("\r\n\r\n");
+                if (end >= 0)
+                {
+                    input.AdvanceTo(read.Buffer.GetPosition(end + 4));
+                    if (!head.StartsWith("CONNECT ")) return;
+                    break;
+                }
+                input.AdvanceTo(read.Buffer.Start, read.Buffer.End);
+                if (read.IsCompleted) return;
+            }
+            await connection.Transport.Output.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+            await next(connection);
         }
 
         public static int Main(string[] args)

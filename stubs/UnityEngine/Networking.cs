@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -13,29 +15,52 @@ namespace UnityEngine
     internal static class Web
     {
         static HttpClient client;
-        static string clientProxy;
+        static string clientProxy, clientTrust;
 
-        /// <summary>The client honours http_proxy as it is when the request is made.</summary>
+        /// <summary>The client honours http_proxy and SSL_CERT_FILE as they are when the request is made.</summary>
         static HttpClient Client
         {
             get
             {
                 string proxy = Environment.GetEnvironmentVariable("http_proxy");
-                if (client == null || proxy != clientProxy)
+                string trust = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+                if (client == null || proxy != clientProxy || trust != clientTrust)
                 {
                     var handler = new HttpClientHandler();
                     if (!string.IsNullOrEmpty(proxy)) { handler.Proxy = new WebProxy(proxy); handler.UseProxy = true; }
                     else handler.UseProxy = false;
+                    if (!string.IsNullOrEmpty(trust)) handler.ServerCertificateCustomValidationCallback = Trusting(trust);
                     client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
                     clientProxy = proxy;
+                    clientTrust = trust;
                 }
                 return client;
             }
         }
 
+        /// <summary>As a phone with these certificates installed: a server's certificate must still name
+        /// its host and chain to one of them, or to the system's.</summary>
+        static Func<HttpRequestMessage, X509Certificate2, X509Chain, SslPolicyErrors, bool> Trusting(string file)
+        {
+            var roots = new X509Certificate2Collection();
+            roots.ImportFromPemFile(file);
+            return (request, certificate, systemChain, errors) =>
+            {
+                if (errors != SslPolicyErrors.RemoteCertificateChainErrors) return errors == SslPolicyErrors.None;
+                using (var chain = new X509Chain())
+                {
+                    chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                    chain.ChainPolicy.CustomTrustStore.AddRange(roots);
+                    chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                    return chain.Build(certificate);
+                }
+            };
+        }
+
         internal class Result { public string error; public byte[] body = new byte[0]; public long code; }
 
-        internal static Task<Result> Send(string method, string url, byte[] body, IDictionary<string, string> headers)
+        /// <summary>Hands the result to done; frames wait until it has been handed over.</summary>
+        internal static void Send(string method, string url, byte[] body, IDictionary<string, string> headers, Action<Result> done)
         {
             if (url.StartsWith("jar:file://") || url.StartsWith("file://"))
             {
