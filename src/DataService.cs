@@ -39,6 +39,21 @@ public class DataService
 		bPurge = true;
 	}
 
+	public void BeginTransaction()
+	{
+		_connection.BeginTransaction();
+	}
+
+	public void Commit()
+	{
+		_connection.Commit();
+	}
+
+	public void Rollback()
+	{
+		_connection.Rollback();
+	}
+
 	public void FillDB()
 	{
 		if (bPurge || isDBEmpty()) { // para asegurarnos que no quede información de debug sin limpiar

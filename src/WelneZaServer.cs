@@ -489,6 +489,10 @@ public class WelneZaServer : MonoBehaviour
             {
                 DataService ds = new DataService("welneza.sqlite");
 
+                // The local data is only replaced once every vehicle has been read; else it stays as it was.
+                ds.BeginTransaction();
+                try
+                {
                 ds.PurgeDB();
                 ds.FillDB();
 
@@ -606,7 +610,13 @@ public class WelneZaServer : MonoBehaviour
                         break;
                     }
                 }
+                }
+                catch (Exception e)
+                {
+                    sGetAllDataMessage = "Error parsing vehicle! | " + e.Message;
+                }
 
+                if (sGetAllDataMessage.Length > 0) { ds.Rollback(); } else { ds.Commit(); }
             }
         }
 

@@ -38,6 +38,18 @@ public class ConnectTests
         Assert.Equal(1234, App.Db().GetKms(vehicle.IDVehicle));
         Assert.Equal(7, App.Db().GetTacos(vehicle.IDVehicle).Count());
         Assert.Contains("SelecVehiculo/MI AUTO", Player.Show());
+
+        // A stored vehicle missing a field, or with a colour that isn't a number, leaves the local data as it was.
+        var server = GameObject.FindGameObjectWithTag("Dashboard").GetComponent<WelneZaServer>();
+        foreach (string broken in new[] { "{\"Name\":\"ROTO\"}", "{\"Name\":\"ROTO\",\"Color\":\"rojo\",\"Type\":1}" })
+        {
+            server.StartCoroutine(server.PUT("https://api.welneza.example/Vehicle/0", broken, (error, data) => { }));
+            App.Do("wait 0.5");
+            Remote.Login(email, "secreto");
+            Assert.Contains("Error parsing vehicle!", ErrorMessage());
+            App.Do("click PanelError/Aceptar");
+            Assert.Equal(7, App.Db().GetTacos(App.Db().GetVehicles().Single(v => v.Name == "MI AUTO").IDVehicle).Count());
+        }
     }
 
     [Fact]

@@ -44,6 +44,12 @@ namespace SQLite4Unity3d
 
         public TableQuery<T> Table<T>() where T : new() { return new TableQuery<T>(this); }
 
+        public void BeginTransaction() { connection.BeginTransaction(); }
+
+        public void Commit() { connection.Commit(); }
+
+        public void Rollback() { connection.Rollback(); }
+
         public int DeleteAll<T>() { return connection.Execute("delete from " + typeof(T).Name); }
 
         /// <summary>Inserts every property but those marked AutoIncrement, as parameters.</summary>
