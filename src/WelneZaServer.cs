@@ -410,8 +410,8 @@ public class WelneZaServer : MonoBehaviour
                 List<System.Object> mhList = new List<System.Object>();
                 foreach (TacoServiceHistory tacoService in tacoServiceHistory)
                 {
-                    Dictionary<string, long> tacoMaintenanceHistoryItem = new Dictionary<string, long>();
-                    tacoMaintenanceHistoryItem.Add("Date", tacoService.Timestamp);
+                    Dictionary<string, System.Object> tacoMaintenanceHistoryItem = new Dictionary<string, System.Object>();
+                    tacoMaintenanceHistoryItem.Add("Date", Globals.MillisecondstoISO8601String(tacoService.Timestamp));
                     tacoMaintenanceHistoryItem.Add("OdoCounter", tacoService.Km);
                     mhList.Add(tacoMaintenanceHistoryItem);
                 }
@@ -436,14 +436,20 @@ public class WelneZaServer : MonoBehaviour
                 StartCoroutine(WaitForRequest(www));
 
                 Debug.Log("WelneZaServer oVehicles Id: " + iVID.ToString());
-                if (www.error != null)
-                {
-                    ds.SyncVehicle((int)iVID);
-                }
+                StartCoroutine(SyncVehicleWhenPosted(www, (int)iVID));
             }
             responses.Add(www);
         }
         return responses;
+    }
+
+    IEnumerator SyncVehicleWhenPosted(WWW www, int IDVehicle)
+    {
+        yield return www;
+        if (www.error == null)
+        {
+            new DataService("welneza.sqlite").SyncVehicle(IDVehicle);
+        }
     }
 
     public IEnumerator GetAllData()

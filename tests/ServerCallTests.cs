@@ -38,11 +38,14 @@ public class ServerCallTests
         Assert.Equal("2026-02-01T00:00:00.000Z", service["Date"]);
 
         App.Db().MakeServiceTaco(id, App.Db().GetTacos(id).First().IDTaco, 50, Globals.TPDateTimeToMilliseconds(3, 3, 2026));
+        Assert.Equal(TPConstants.VEHICLE_SYNC_NO_UPDATE, App.Db().GetVehicle(id).Synchronized);
         var backups = server.BackupAllData();
         App.Do("wait 0.5");
         Assert.All(backups, w => Assert.Contains("\"Code\":0", w.text));
+        Assert.Equal(TPConstants.VEHICLE_SYNC_YES, App.Db().GetVehicle(id).Synchronized);
         Assert.Equal(7, Gauges().Count);
-        Assert.Contains(Gauges().Cast<Dictionary<string, object>>(), g => ((List<object>)g["MaintenanceHistory"]).Count == 1);
+        var done = Gauges().Cast<Dictionary<string, object>>().Select(g => (List<object>)g["MaintenanceHistory"]).Single(h => h.Count == 1);
+        Assert.Equal("2026-03-03T00:00:00.000Z", ((Dictionary<string, object>)done[0])["Date"]);
         server.SendAllVehicleGauges(id);
         App.Do("wait 0.5");
         Assert.Equal(App.Db().GetTacos(id).Select(t => t.Name).OrderBy(n => n), Gauges().Cast<Dictionary<string, object>>().Select(g => (string)g["Name"]).OrderBy(n => n));

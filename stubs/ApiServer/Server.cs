@@ -259,7 +259,6 @@ namespace ApiServer
             {
                 var done = gauge["MaintenanceHistory"] as JsonArray ?? new JsonArray();
                 gauge["MaintenanceHistory"] = done;
-                foreach (var item in done.OfType<JsonObject>()) item["Date"] = Date(item["Date"]);
             }
             account.Vehicles[id] = vehicle;
             return Result(OK, string.Empty, new JsonObject { ["Id"] = id });
