@@ -146,7 +146,8 @@ public class InscriptionDateOdometer : MonoBehaviour {
     
     void FillYear(int year, bool instant = false)
     {
-        FillValue(numberContainers[2], year, iNumberYearsSince1970 - 1, 1, instant);
+        // As GetYear reads it: offset 0 (1970) is value 1 on a wheel of iNumberYearsSince1970 slots.
+        FillValue(numberContainers[2], year + 1, iNumberYearsSince1970, 1, instant);
     }
 
     int GetDay()

@@ -60,6 +60,13 @@ public class VehicleAndGaugeTests
         App.Do("click Editar");
         Assert.Contains("Anio: [wheel " + (date.Year - 2) + " locked]", Player.Show());
         Assert.Equal("does not scroll\n", Player.Do("drag FechaInscripcion/Anio 100"));
+
+        // The first years of the wheel show and keep their own year.
+        App.Db().UpdateVehicle(id, 1, "FAMILIAR", 0, Globals.TPDateTimeToMilliseconds(10, 5, 1971));
+        App.Do("click Volver", "click Editar");
+        Assert.Contains("Anio: [wheel 1971 locked]", Player.Show());
+        App.Do("click Footer/Guardar");
+        Assert.Equal(1971, Globals.MillisecondsToDateTime(App.Db().GetVehicle(id).PurchaseDate).Year);
     }
 
     [Fact]
