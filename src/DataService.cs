@@ -413,12 +413,12 @@ public class DataService
 
 	public int GetMaxVehicleID()
 	{
-		return _connection.Table<Vehicles> ().OrderByDescending (x => x.IDVehicle).FirstOrDefault ().IDVehicle;
+		return _connection.Table<Vehicles> ().OrderByDescending (x => x.IDVehicle).Select (x => x.IDVehicle).FirstOrDefault ();
 	}
 
 	public int GetMaxVehicleGaugeID(int idVehicle)
 	{
-		return _connection.Table<Tacos>().Where (x => x.IDVehicle == idVehicle).OrderByDescending(x => x.IDTaco).FirstOrDefault().IDTaco;
+		return _connection.Table<Tacos>().Where (x => x.IDVehicle == idVehicle).OrderByDescending(x => x.IDTaco).Select(x => x.IDTaco).FirstOrDefault();
 	}
 
 	public void CreateVehicleFromServer(int idVehicle, int idVehicleImg, string name, int idColor, long inscriptionDate)

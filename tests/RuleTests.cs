@@ -34,6 +34,7 @@ public class RuleTests
         App.NewDataFolder();
         var db = App.Db();
         db.FillDB();
+        Assert.Equal(0, db.GetMaxVehicleID());
         db.CreateVehicle(4, "CAMION", 1, 0);
         int id = db.GetMaxVehicleID();
         Assert.Equal(4, db.GetTacos(id).Count());
