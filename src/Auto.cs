@@ -70,9 +70,11 @@ public class Auto : MonoBehaviour {
 		// The child Image order is fixed: index 1 is the vehicle picture and index 2 the colour
 		// bar.
 		GetComponentsInChildren<Image> () [imageAuto].sprite = Resources.Load<Sprite> ("png/Vehiculo/"+sVehicleImage);
-		// Boats and planes are not counted in kilometres; every other image leaves isKms true.
+		// Boats and planes are not counted in kilometres; every other image sets isKms true.
 		if (sVehicleImage.Equals ("veh_barco") || sVehicleImage.Equals ("veh_avion")) {
 			isKms = false;
+		} else {
+			isKms = true;
 		}
 	}
 

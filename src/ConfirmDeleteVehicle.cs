@@ -22,6 +22,7 @@ public class ConfirmDeleteVehicle : MonoBehaviour {
 			// If the deleted vehicle held the soonest reminder, MinVehicleID is recomputed over
 			// the remaining reminders.
 			if (PlayerPrefs.GetInt("MinVehicleID") == dashboard.GetAutoPressed().GetVehicleID()) {
+				PlayerPrefs.DeleteKey("MinVehicleID");
 				long nowMs = Globals.TPDateTimeToMillisecondsNow();
 				int minSeconds = int.MaxValue;
 				var vehicles = ds.GetVehicles();
@@ -34,7 +35,7 @@ public class ConfirmDeleteVehicle : MonoBehaviour {
 						seconds = (int)((Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType)
 								/ Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING() - ( nowMs - taco.LastThresholdTime )) / 1000);
 						// Only reminders with a time threshold that are due more than a minute
-						// from now count; if none qualify, the old ID stays.
+						// from now count; if none qualify, no vehicle is kept.
 						if (taco.ThresholdTime > 0 && seconds > 60 && seconds < minSeconds) {
 							minSeconds = seconds;
 							PlayerPrefs.SetInt("MinVehicleID", taco.IDVehicle);

@@ -502,6 +502,7 @@ public class Dashboard : MonoBehaviour {
         if (!bNotificationScheduled)
         {
             LocalNotification.CancelAllNotifications();
+            iMinVehicleSecs = int.MaxValue;
         }
     
         for (int iVeh = 0; iVeh < iDbVehiclesCount; iVeh++)
