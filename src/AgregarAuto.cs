@@ -9,7 +9,7 @@ public class AgregarAuto : MonoBehaviour {
             // Clearing the pressed vehicle before loading scene 4 lets that screen start with no
             // vehicle chosen, so it adds one instead of editing.
             GameObject.FindGameObjectWithTag("Dashboard").GetComponent<Dashboard>().SetAutoPressed(null);
-            Application.LoadLevel(4);
+            Application.LoadLevel(Scenes.autoAlta);
             
         });
     }

@@ -6,7 +6,7 @@ public class BackButton : MonoBehaviour {
 	void Start () {
 		Globals.Log (name, "Start()");
 		GetComponent<UnityEngine.UI.Button> ().onClick.AddListener (()=> {
-			Application.LoadLevel(1);
+			Application.LoadLevel(Scenes.dashboard);
 		});
 	}
 
@@ -15,7 +15,7 @@ public class BackButton : MonoBehaviour {
 	/// </summary>
 	private void Update(){
 		if (Input.GetKeyUp (KeyCode.Escape)) {
-			Application.LoadLevel(1);
+			Application.LoadLevel(Scenes.dashboard);
 		}
 	}
 }

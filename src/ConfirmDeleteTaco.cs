@@ -13,7 +13,7 @@ public class ConfirmDeleteTaco : MonoBehaviour {
 			DataService ds = new DataService("welneza.sqlite");
 			ds.DeleteTaco(dashboard.GetTacometroPressed().GetIDTaco(), dashboard.GetTacometroPressed().GetIDVehicle());
             dashboard.ReSendNotifications();
-            Application.LoadLevel(1);
+            Application.LoadLevel(Scenes.dashboard);
         });
 	}
 }

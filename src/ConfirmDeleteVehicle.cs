@@ -45,7 +45,7 @@ public class ConfirmDeleteVehicle : MonoBehaviour {
 			}
 			PlayerPrefs.SetInt("Auto", 0);
 			dashboard.ReSendNotifications();
-			Application.LoadLevel(1);
+			Application.LoadLevel(Scenes.dashboard);
 		});
 	}
 }

@@ -277,7 +277,7 @@ public class ConnectController : MonoBehaviour {
 
 	//Metodo que vuelve al dashboard
 	void ReturnToDashboard() {
-		SceneManager.LoadScene(1);
+		SceneManager.LoadScene(Scenes.dashboard);
 	}
 
 	//Metodo que obtiene los botones del juego.	
@@ -487,7 +487,7 @@ public class ConnectController : MonoBehaviour {
 					TPserver.SetToken(apiKey.ToString());
 					if(int.Parse(code.ToString()) == 0){	//Si la cuenta ya estaba registrada, no debe sincronizar
 						loadingPanel.SetActive(false);
-						SceneManager.LoadScene(1);
+						SceneManager.LoadScene(Scenes.dashboard);
 					}else{ //Si la cuenta no existia en la BD
 						StartCoroutine(Sync()); //Sincroniza toda la BD
 					} 
@@ -520,7 +520,7 @@ public class ConnectController : MonoBehaviour {
 		if(resp.Equals(string.Empty)){
 			PlayerPrefs.SetInt("Auto", 0);
 			Dashboard.ReSendNotifications();
-			SceneManager.LoadScene(1);
+			SceneManager.LoadScene(Scenes.dashboard);
 		}else{
 			ShowMessage(resp);
 		}

@@ -12,6 +12,6 @@ public class ConnectPress : MonoBehaviour {
 	/// </summary>
 	public void LoadConnect()
 	{
-        SceneManager.LoadScene(7);
+        SceneManager.LoadScene(Scenes.connect);
     }
 }

@@ -9,7 +9,7 @@ public class EditarAuto : MonoBehaviour {
             // Scene 4 is loaded with the pressed vehicle left as it is, so that screen edits the
             // vehicle.
             GameObject.FindGameObjectWithTag("Dashboard").GetComponent<Dashboard>().GetAutoPressed();
-            Application.LoadLevel(4);
+            Application.LoadLevel(Scenes.autoAlta);
         });
     }
 }

@@ -52,7 +52,7 @@ public class MenuHamburguesa : MonoBehaviour {
             if (TPserver.GetToken().Equals(string.Empty))
             {
                 // Scene 7 is loaded to connect an account.
-                SceneManager.LoadScene(7);
+                SceneManager.LoadScene(Scenes.connect);
             }
             else
             {

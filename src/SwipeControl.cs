@@ -27,7 +27,7 @@ public class SwipeControl : MonoBehaviour
 
 		finishTutorial.onClick.AddListener(() => 
 		{
-			UnityEngine.SceneManagement.SceneManager.LoadScene((int)Scenes.tutorialAltaVehiculo);
+			UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.tutorialAltaVehiculo);
 		});
 
         termsAndConditions.onClick.AddListener(() =>

@@ -42,7 +42,7 @@ public class Tacometro : MonoBehaviour
                     // The pressed gauge is stored on the Dashboard before the options scene loads,
                     // so that scene can read it.
                     GameObject.FindGameObjectWithTag("Dashboard").GetComponent<Dashboard>().SetTacometroPressed(this);
-                    Application.LoadLevel((int)Scenes.tacoOptions);
+                    Application.LoadLevel(Scenes.tacoOptions);
 				});
 		}      
     }

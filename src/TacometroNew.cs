@@ -21,7 +21,7 @@ public class TacometroNew : MonoBehaviour
 
 		GetComponent<Button> ().onClick.AddListener (() => 
 			{			
-                Application.LoadLevel((int)Scenes.tacoAlta);
+                Application.LoadLevel(Scenes.tacoAlta);
 			});
     }
 
