@@ -98,7 +98,7 @@ public class ConnectController : MonoBehaviour {
 			object oCode;
 			oResponse.TryGetValue("Code", out oCode);
 
-			if(int.Parse(oCode.ToString()) == 0){
+			if(int.Parse(oCode.ToString()) == (int)APIResult.OK){
 				WaitingForServer("CONECTANDO");
 				Login(PlayerPrefs.GetString("Key_Mail"), password);
 				loadingPanel.SetActive(false);
@@ -130,8 +130,8 @@ public class ConnectController : MonoBehaviour {
 				object oCode;
 				oResponse.TryGetValue("Code", out oCode);
 
-				if(int.Parse(oCode.ToString()) == 0) {
-					PlayerPrefs.SetInt("Key_Sync", 2); //Por defecto sincronizar con la nube
+				if(int.Parse(oCode.ToString()) == (int)APIResult.OK) {
+					PlayerPrefs.SetInt("Key_Sync", TPConstants.LOG_WELNEZA); //Por defecto sincronizar con la nube
 					
 					SaveLogIn(mail, password);
 					
@@ -220,7 +220,7 @@ public class ConnectController : MonoBehaviour {
 		//Boton que establece la conexion con facebook en el panel de registro.
         Button REconnectFB = GetButton(PANEL_REGISTER, BUTTON_FBREGISTER_REGISTER);
         REconnectFB.onClick.AddListener(() => { LoginWithFacebook();
-                                                SaveLogMode(1); // Por defecto sincronizar con el celular
+                                                SaveLogMode(TPConstants.LOG_FACEBOOK); // Por defecto sincronizar con el celular
                                                 HidePanel(PANEL_REGISTER);
                 });
         
@@ -241,8 +241,8 @@ public class ConnectController : MonoBehaviour {
 			object code;
 			oResponse.TryGetValue("Code", out code);
 
-			if(int.Parse(code.ToString()) == 0){
-				SaveLogMode(2); //2 Para sincronizar con la nube por defecto
+			if(int.Parse(code.ToString()) == (int)APIResult.OK){
+				SaveLogMode(TPConstants.LOG_WELNEZA); //Para sincronizar con la nube por defecto
 				SaveLogIn(mail,password);	//Guarda el email y la contraseña en el celular.
 				Dictionary<string, object> oData = new Dictionary<string, object>();
 				Utilities.TryGetValue(oResponse, "Data", out oData);
@@ -472,8 +472,8 @@ public class ConnectController : MonoBehaviour {
 				oResponse = (Dictionary<string,object>)Json.Deserialize(res.text);
 				object code;
 				oResponse.TryGetValue("Code", out code);
-				if(int.Parse(code.ToString()) == 0 || int.Parse(code.ToString()) == 66){
-					PlayerPrefs.SetInt("Key_Sync", 1); //Por defecto sincronizar con el celular
+				if(int.Parse(code.ToString()) == (int)APIResult.OK || int.Parse(code.ToString()) == (int)APIResult.USER_EXISTS){
+					PlayerPrefs.SetInt("Key_Sync", TPConstants.LOG_FACEBOOK); //Por defecto sincronizar con el celular
 					SaveFacebookLogIn(sEmail, sFacebookId, iAgeGroupMin, iAgeGroupMax, sFN, sLN, sSex);	//Guarda el id y el email en el celular.	
 					object oData;
 					oResponse.TryGetValue("Data", out oData);
@@ -485,7 +485,7 @@ public class ConnectController : MonoBehaviour {
 					lData.TryGetValue("ApiKey", out apiKey);
 
 					TPserver.SetToken(apiKey.ToString());
-					if(int.Parse(code.ToString()) == 0){	//Si la cuenta ya estaba registrada, no debe sincronizar
+					if(int.Parse(code.ToString()) == (int)APIResult.OK){	//Si la cuenta ya estaba registrada, no debe sincronizar
 						loadingPanel.SetActive(false);
 						SceneManager.LoadScene(Scenes.dashboard);
 					}else{ //Si la cuenta no existia en la BD

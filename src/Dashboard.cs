@@ -317,7 +317,7 @@ public class Dashboard : MonoBehaviour {
                     if (code.ToString().Equals("0"))
                     {
                         ds.SyncVehicle(v.IDVehicle);
-                        if (v.Deleted == 1)
+                        if (v.Deleted == TPConstants.VEHICLE_DELETED_YES)
                         {
                             ds.DeleteVehicleFromBD(v.IDVehicle);
                         }
@@ -332,7 +332,7 @@ public class Dashboard : MonoBehaviour {
                     Debug.Log("SyncVehicles(): ERROR: respuesta del server sin datos");
                 }
             };
-            if (v.Deleted == 1)
+            if (v.Deleted == TPConstants.VEHICLE_DELETED_YES)
             {
                 StartCoroutine(TPserver.POST2("https://api.service.example/Vehicle/" + v.IDVehicle + "/Remove", "{}", callback));
             }
@@ -398,7 +398,7 @@ public class Dashboard : MonoBehaviour {
         }
         listGOGauges = ReadTacometrosBD();
 		InstantiateTacometros(listGOGauges);
-		if (PlayerPrefs.GetInt ("Key_Sync") != 0) {
+		if (PlayerPrefs.GetInt ("Key_Sync") != TPConstants.LOG_NO) {
 			SyncVehicles ();	
 		}
     }
@@ -774,7 +774,7 @@ public class Dashboard : MonoBehaviour {
         iKmValue = newValorKm;
         DataService ds = new DataService("welneza.sqlite");
         ds.SaveKms(pressedVehicle.GetVehicleID(), newValorKm, false);
-		if (PlayerPrefs.GetInt ("Key_Sync") != 0) {
+		if (PlayerPrefs.GetInt ("Key_Sync") != TPConstants.LOG_NO) {
 			SyncVehicles ();	
 		}
     }

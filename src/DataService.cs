@@ -398,12 +398,12 @@ public class DataService
 
 	public IEnumerable<Vehicles> GetVehicles()
 	{
-		return _connection.Table<Vehicles> ().Where (x => x.Deleted == 0);
+		return _connection.Table<Vehicles> ().Where (x => x.Deleted == TPConstants.VEHICLE_DELETED_NO);
 	}
 
 	public IEnumerable<Vehicles> GetUnSyncedVehicles()
 	{
-		return _connection.Table<Vehicles> ().Where (x => x.Synchronized != 2);
+		return _connection.Table<Vehicles> ().Where (x => x.Synchronized != TPConstants.VEHICLE_SYNC_YES);
 	}
 
 	public Vehicles GetVehicle(int idVehicle)
@@ -456,8 +456,8 @@ public class DataService
 			Name = name,
 			IDColor = idColor,
 			PurchaseDate = inscriptionDate,
-			Synchronized = 0,
-			Deleted = 0
+			Synchronized = TPConstants.VEHICLE_SYNC_NO_CREATE,
+			Deleted = TPConstants.VEHICLE_DELETED_NO
 		};
 
 		_connection.Insert (newVehicle);
@@ -482,12 +482,12 @@ public class DataService
 
 	public void SyncVehicle(int idVehicle)
 	{
-		SetSyncVehicle (idVehicle, 2);
+		SetSyncVehicle (idVehicle, TPConstants.VEHICLE_SYNC_YES);
 	}
 
 	public void UnSyncVehicle(int idVehicle)
 	{
-		SetSyncVehicle (idVehicle, 1);
+		SetSyncVehicle (idVehicle, TPConstants.VEHICLE_SYNC_NO_UPDATE);
 	}
 
 	public void UnSyncAllVehicles()
@@ -498,7 +498,7 @@ public class DataService
 	public void SetSyncVehicle(int idVehicle, int sync)
 	{
 		//Ver si ya se había actualizado una vez, sino que parta desde 1
-		if (sync == 1) {
+		if (sync == TPConstants.VEHICLE_SYNC_NO_UPDATE) {
 			_connection.Execute ("update Vehicles set Synchronized = " + sync + " where IDVehicle = " + idVehicle + " AND Synchronized != " + 0 + ";");
 		} else {
 			_connection.Execute ("update Vehicles set Synchronized = " + sync + " where IDVehicle = " + idVehicle + ";");

@@ -198,7 +198,7 @@ public class HiceMantenimiento : MonoBehaviour {
 
         // Syncing happens only when something was serviced and the account has syncing switched
         // on.
-        if (sync == true && PlayerPrefs.GetInt("Key_Sync") != 0)
+        if (sync == true && PlayerPrefs.GetInt("Key_Sync") != TPConstants.LOG_NO)
         {
 			dashboard.SyncVehicles ();
         }

@@ -59,7 +59,7 @@ public class MenuHamburguesa : MonoBehaviour {
                 // Disconnecting clears the token, switches off syncing and marks every vehicle as
                 // unsynced, so nothing stays queued for the old account.
                 TPserver.SetToken(string.Empty);
-                PlayerPrefs.SetInt("Key_Sync", 0);
+                PlayerPrefs.SetInt("Key_Sync", TPConstants.LOG_NO);
                 GameObject.FindGameObjectWithTag("MenuHamburguesa").GetComponentsInChildren<Button>()[1].GetComponent<Text>().text = "Conectar";
 
                 DataService d = new DataService("welneza.sqlite");

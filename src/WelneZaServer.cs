@@ -479,7 +479,7 @@ public class WelneZaServer : MonoBehaviour
 
             System.Object oCode;
             oServerData.TryGetValue("Code", out oCode);
-            if (int.Parse(oCode.ToString()) != 0)
+            if (int.Parse(oCode.ToString()) != (int)APIResult.OK)
             {
                 System.Object oMessage;
                 if (oServerData.TryGetValue("Message", out oMessage) == false)
