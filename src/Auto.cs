@@ -130,7 +130,7 @@ public class Auto : MonoBehaviour {
 	}
 
 	public void SetColorToBar(){
-		GameObject.FindGameObjectWithTag ("BotonAutos").GetComponent<OpcionesAutos> ().CambioAuto (GetComponentsInChildren<Image> () [imageAuto].sprite, GetComponentsInChildren<Image> () [2].color);
+		GameObject.FindGameObjectWithTag ("BotonAutos").GetComponent<OpcionesAutos> ().CambioAuto (GetComponentsInChildren<Image> () [imageAuto].sprite, GetComponentsInChildren<Image> () [imageBarra].color);
 	}
 
 	public ColorAuto GetColorAuto(){

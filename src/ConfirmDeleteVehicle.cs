@@ -33,7 +33,7 @@ public class ConfirmDeleteVehicle : MonoBehaviour {
 						// Seconds left = (threshold in ms, scaled by the debug divisor, minus time
 						// elapsed since the last threshold) / 1000.
 						seconds = (int)((Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType)
-								/ Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING() - ( nowMs - taco.LastThresholdTime )) / 1000);
+								/ Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING() - ( nowMs - taco.LastThresholdTime )) / TPConstants.SECS_TO_MS);
 						// Only reminders with a time threshold that are due more than a minute
 						// from now count; if none qualify, no vehicle is kept.
 						if (taco.ThresholdTime > 0 && seconds > 60 && seconds < minSeconds) {

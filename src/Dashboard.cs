@@ -523,7 +523,7 @@ public class Dashboard : MonoBehaviour {
                 
                 if (!bNotificationScheduled)
                 {
-                    iTestMe = (int)(((Globals.GetMsFromTimeUnitWithType(mTaco.ThresholdTime, mTaco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING()) - (currTime - mTaco.LastThresholdTime)) / 1000);
+                    iTestMe = (int)(((Globals.GetMsFromTimeUnitWithType(mTaco.ThresholdTime, mTaco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING()) - (currTime - mTaco.LastThresholdTime)) / TPConstants.SECS_TO_MS);
 
                     if (mTaco.ThresholdTime > 0 && iTestMe > 60)
                     {
@@ -591,7 +591,7 @@ public class Dashboard : MonoBehaviour {
 
                 iIndVehicle = objTaco.GetComponent<Tacometro>().GetPosVehicle();
 				objTaco.GetComponentInChildren<Text>().text =  objTaco.GetComponent<Tacometro>().GetName();
-                objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? 170 + (iIndVehicle * fMarginVehicle) : -170 + (iIndVehicle * fMarginVehicle), fMarginX);
+                objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginX);
 
 
                 GameObject objMantTaco = Instantiate(goTacoMantenimiento);
@@ -599,7 +599,7 @@ public class Dashboard : MonoBehaviour {
                 objMantTaco.GetComponentInChildren<Tacometro>().SetTacometro(objTaco.GetComponent<Tacometro>());
                 objMantTaco.transform.SetParent(GameObject.FindGameObjectWithTag("ContainerHice").transform);
                 objMantTaco.transform.localScale = new Vector3(1, 1, 1);
-                objMantTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? 170 + (iIndVehicle * fMarginVehicle) : -170 + (iIndVehicle * fMarginVehicle), fMarginY);
+                objMantTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginXMaint + (iIndVehicle * fMarginVehicle) : -fMarginXMaint + (iIndVehicle * fMarginVehicle), fMarginY);
                 objMantTaco.GetComponentInChildren<Text>().text = objTaco.GetComponent<Tacometro>().GetName();
 
 				iRow++;
@@ -611,7 +611,7 @@ public class Dashboard : MonoBehaviour {
                 {
                     iIndVehicle++;
                 }
-				objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? 170 + (iIndVehicle * fMarginVehicle) : -170 + (iIndVehicle * fMarginVehicle), fMarginX);
+				objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginX);
 				iRows = (iRow+1)/2;
                 if (iRow+1 > 4)
                 {

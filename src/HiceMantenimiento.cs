@@ -216,7 +216,7 @@ public class HiceMantenimiento : MonoBehaviour {
                 // Seconds left = (threshold in ms / debug divisor - ms elapsed since the last
                 // service) / 1000. For example, a 30-day threshold at divisor 1 with 29 days
                 // elapsed gives 86400.
-                secondsLeft = (int)((Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING() - (serviceTime - taco.LastThresholdTime)) / 1000L);
+                secondsLeft = (int)((Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING() - (serviceTime - taco.LastThresholdTime)) / TPConstants.SECS_TO_MS);
 
                 // Gauges with no time threshold, or that are due within a minute or already
                 // overdue, get no notification.

@@ -188,7 +188,7 @@ public class Tacometro : MonoBehaviour
     public long GetMsFromTimeUnitWithType(int time, int timeType)
     {
         long resTime = 0;
-        resTime = (long)time * 24 * 60 * 60 * 1000;
+        resTime = time * TPConstants.DAY_TO_MS;
 
         if(timeType == 1)
         {

@@ -640,7 +640,7 @@ public class WelneZaServer : MonoBehaviour
 
 	public int GetMillisecondsInDaysOrMonths(long milliseconds)
 	{
-		long days = (long)(milliseconds / 86400000);
+		long days = milliseconds / TPConstants.DAY_TO_MS;
 		if(days > 99) { days = days / 30; days = (days * 10) + 2; }
 		else { days = days * 10; }
 		return (int)days;
