@@ -137,8 +137,6 @@ public class AltaAutoController : MonoBehaviour {
         long inscriptionDate = this.inscriptionDate.SaveDate();
 
         ds.CreateVehicle(imgID, nombre, color, inscriptionDate);
-        int x = ds.GetMaxVehicleID();
-
 
         // The stored vehicle count is refreshed from the dashboard after the insert.
         PlayerPrefs.SetInt("Auto", GameObject.FindGameObjectWithTag("Dashboard").GetComponent<Dashboard>().GetNumberVehicles());

@@ -150,7 +150,6 @@ public class AltaTacoController : MonoBehaviour
         string nombre = GameObject.FindGameObjectWithTag("Canvas").GetComponentInChildren<InputField>().text.ToUpper();
         // Gauge image IDs are one-based.
         int medidorTacID = medidorIndex + 1;
-        long temporizador = Globals.GetMsFromTimeUnitWithType(umbralTiempo, medidaTiempo);
 
         // The gauge starts from the vehicle's current distance reading and the current time.
         ds.CreateTaco(medidorTacID,
@@ -264,9 +263,7 @@ public class AltaTacoController : MonoBehaviour
     {
         List<TacoImages> returnTacoImages = new List<TacoImages>();
         DataService ds = new DataService("welneza.sqlite");
-        IEnumerable<TacoImages> queryTacoPresets = null;
-
-        queryTacoPresets = ds.GetTacoPresetImages();
+        IEnumerable<TacoImages> queryTacoPresets = ds.GetTacoPresetImages();
 
         foreach (TacoImages x in queryTacoPresets)
         {

@@ -123,8 +123,8 @@ public class Auto : MonoBehaviour {
 	/// </summary>
 	public void InteractableAutos(){
 		foreach(Auto auto in GameObject.FindGameObjectWithTag("Canvas").GetComponentsInChildren<Auto>()){
-			if(!auto.GetComponent<Auto>().IsInvisible()){
-				auto.transform.GetComponent<Button>().interactable = true;
+			if(!auto.IsInvisible()){
+				auto.GetComponent<Button>().interactable = true;
 			}
 		}
 	}

@@ -93,8 +93,7 @@ public class ConnectController : MonoBehaviour {
 		WWW response = TPserver.ActivateAccount(sHash, password, "https://app.example/ValidateEmail");
 		yield return new WaitUntil(()=> response != null && response.isDone);
 		if(response.error == null){
-			Dictionary<string, object> oResponse = new Dictionary<string, object>();
-			oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
+			Dictionary<string, object> oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
 			object oCode;
 			oResponse.TryGetValue("Code", out oCode);
 
@@ -125,8 +124,7 @@ public class ConnectController : MonoBehaviour {
 				loadingPanel.SetActive(false);
 			}
 			else{
-				Dictionary<string, object> oResponse = new Dictionary<string, object>();
-				oResponse = (Dictionary<string,object>) Json.Deserialize(sData);
+				Dictionary<string, object> oResponse = (Dictionary<string,object>) Json.Deserialize(sData);
 				object oCode;
 				oResponse.TryGetValue("Code", out oCode);
 
@@ -138,8 +136,7 @@ public class ConnectController : MonoBehaviour {
 					object oData;
 					oResponse.TryGetValue("Data", out oData);
 
-					Dictionary<string, object> lData = new Dictionary<string, object>();
-					lData = (Dictionary<string, object>)oData;
+					Dictionary<string, object> lData = (Dictionary<string, object>)oData;
 
 					object apiKey;
 					lData.TryGetValue("ApiKey", out apiKey);
@@ -169,8 +166,7 @@ public class ConnectController : MonoBehaviour {
 			response = TPserver.ForgotPassword(mail); 
 			yield return new WaitUntil(()=> response != null && response.isDone);
 			if(response.error == null){
-				Dictionary<string, object> oResponse = new Dictionary<string, object>();
-				oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
+				Dictionary<string, object> oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
 				object message;
 				oResponse.TryGetValue("Message", out message);
 
@@ -236,15 +232,14 @@ public class ConnectController : MonoBehaviour {
         response = TPserver.Register(mail, password, confirmPassword);
 		yield return new WaitUntil(()=> response != null && response.isDone);
 		if(response.error == null){
-			Dictionary<string, object> oResponse = new Dictionary<string, object>();
-			oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
+			Dictionary<string, object> oResponse = (Dictionary<string,object>) Json.Deserialize(response.text);
 			object code;
 			oResponse.TryGetValue("Code", out code);
 
 			if(int.Parse(code.ToString()) == (int)APIResult.OK){
 				SaveLogMode(TPConstants.LOG_WELNEZA); //Para sincronizar con la nube por defecto
 				SaveLogIn(mail,password);	//Guarda el email y la contraseña en el celular.
-				Dictionary<string, object> oData = new Dictionary<string, object>();
+				Dictionary<string, object> oData;
 				Utilities.TryGetValue(oResponse, "Data", out oData);
 
 				object apiKey;
@@ -460,16 +455,14 @@ public class ConnectController : MonoBehaviour {
             
             WaitingForServer("CONECTANDO");	//Establece mensaje de sincronizacion.
 
-			WWW res = null;
-			res = TPserver.RegisterURL(sEmail, string.Empty, string.Empty, "https://app.example/FacebookLogin", sFacebookId, iAgeGroupMin, iAgeGroupMax, sFN, sLN, sSex);
+			WWW res = TPserver.RegisterURL(sEmail, string.Empty, string.Empty, "https://app.example/FacebookLogin", sFacebookId, iAgeGroupMin, iAgeGroupMax, sFN, sLN, sSex);
 
 			yield return new WaitUntil(()=> res != null && res.isDone);
 			if(res.error != null){
 				ShowMessage(res.error);
 				loadingPanel.SetActive(false);
 			}else{
-				Dictionary<string, object> oResponse = new Dictionary<string, object>();
-				oResponse = (Dictionary<string,object>)Json.Deserialize(res.text);
+				Dictionary<string, object> oResponse = (Dictionary<string,object>)Json.Deserialize(res.text);
 				object code;
 				oResponse.TryGetValue("Code", out code);
 				if(int.Parse(code.ToString()) == (int)APIResult.OK || int.Parse(code.ToString()) == (int)APIResult.USER_EXISTS){
@@ -478,8 +471,7 @@ public class ConnectController : MonoBehaviour {
 					object oData;
 					oResponse.TryGetValue("Data", out oData);
 
-					Dictionary<string, object> lData = new Dictionary<string, object>();
-					lData = (Dictionary<string, object>)oData;
+					Dictionary<string, object> lData = (Dictionary<string, object>)oData;
 
 					object apiKey;
 					lData.TryGetValue("ApiKey", out apiKey);

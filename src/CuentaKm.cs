@@ -108,8 +108,7 @@ public class CuentaKm : MonoBehaviour {
 	public int FillKM(int km){
 		Globals.Log (name, "FillKM(" + km + ")");
 		string sKM=km.ToString();
-		int iStart=0;
-		iStart=length-sKM.Length;
+		int iStart=length-sKM.Length;
 		for (int i = 0; i < iStart; i++) {
 			numbersOdometer [i].SetValorP(0, false);
 		}
@@ -146,9 +145,7 @@ public class CuentaKm : MonoBehaviour {
 	}
 
 	private int GetValueFromNumber(NumeroTacometro numberOdometer){
-		int iValue = 0;
-		iValue =  numberOdometer.CalcularValor (numberOdometer.numeros.Length);
-		return iValue;
+		return numberOdometer.CalcularValor (numberOdometer.numeros.Length);
 	}
 
 	/// <summary>

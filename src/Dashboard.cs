@@ -75,9 +75,7 @@ public class Dashboard : MonoBehaviour {
     void Start () {
         TPserver = GetComponent<WelneZaServer>();
         DontDestroyOnLoad(this);
-        string data = Globals.getLauncherURI();
-        VerifyHash(data);
-        int iSync = PlayerPrefs.GetInt("Key_Sync");
+        VerifyHash(Globals.getLauncherURI());
         if (PlayerPrefs.GetInt("Key_Sync") == (int)SyncType.EMAIL)
         {
             SilentLogin(PlayerPrefs.GetString("Key_Mail"), PlayerPrefs.GetString("Key_Pass"));
@@ -90,11 +88,10 @@ public class Dashboard : MonoBehaviour {
 
     IEnumerator FacebookSilentLogin()
     {
-        WWW res = null;
         Debug.Log("FacebookSilentLogin");
         string fbData = PlayerPrefs.GetString("Key_FBData");
         string[] splitData = fbData.Split('#');
-        res = TPserver.RegisterURL(splitData[0], string.Empty, string.Empty, "https://api.service.example/FacebookLogin", splitData[1], int.Parse(splitData[2]), int.Parse(splitData[3]), splitData[4], splitData[5], splitData[6]);
+        WWW res = TPserver.RegisterURL(splitData[0], string.Empty, string.Empty, "https://api.service.example/FacebookLogin", splitData[1], int.Parse(splitData[2]), int.Parse(splitData[3]), splitData[4], splitData[5], splitData[6]);
         yield return new WaitUntil(() => res != null && res.isDone);
         if (res.error != null)
         {
@@ -229,12 +226,9 @@ public class Dashboard : MonoBehaviour {
             }
         }
 
-        Touch touch;
-
         if (Input.touchCount > 0)
         {
-            touch = Input.touches[0];
-            checkTouch(touch);
+            checkTouch(Input.touches[0]);
         }
     }
 
@@ -247,8 +241,7 @@ public class Dashboard : MonoBehaviour {
                 break;
             case TouchPhase.Ended:
                 float distX, dirX;
-                Vector2 calc = touch.position;
-                distX = (new Vector3(calc.x, 0) - new Vector3(startPos.x, 0)).magnitude;
+                distX = (new Vector3(touch.position.x, 0) - new Vector3(startPos.x, 0)).magnitude;
                 if (distX > fMinSwipeDistX)
                 {
                     dirX = Mathf.Sign(touch.position.x - startPos.x);
@@ -749,7 +742,7 @@ public class Dashboard : MonoBehaviour {
 
         foreach (Tacometro taco in GameObject.FindGameObjectWithTag("ContainerHice").GetComponentsInChildren<Tacometro>())
         {
-            taco.GetComponent<Tacometro>().ActualizaFillRate();
+            taco.ActualizaFillRate();
         }
     }
 
@@ -876,8 +869,7 @@ public class Dashboard : MonoBehaviour {
         if (!bHashVerified)
         {
             Debug.Log("APP GOT RESUMED WITH PARAMETER: " + Globals.getLauncherURI());
-            string gotData = Globals.getLauncherURI();
-            VerifyHash(gotData);
+            VerifyHash(Globals.getLauncherURI());
         }
     }
 

@@ -68,7 +68,7 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
         firstYear.GetComponent<Image>().sprite = years[0];
 
-        firstYear.transform.SetParent(numberContainers[2].gameObject.transform);
+        firstYear.transform.SetParent(numberContainers[2].transform);
 
         firstYear.transform.localScale = Vector3.one;
 
@@ -82,13 +82,13 @@ public class InscriptionDateOdometer : MonoBehaviour {
         // first position.
         for (var i = iNumberYearsSince1970 - 1; i >= 1; i--)
         {
-            GameObject elemYear = GameObject.Instantiate(year) as GameObject;
+            GameObject elemYear = GameObject.Instantiate(year);
 
             elemYear.name = (iLastYear - (yearsNumberIndex - 1)).ToString();
             
             elemYear.GetComponent<Image>().sprite = years[i];
 
-            elemYear.transform.SetParent(numberContainers[2].gameObject.transform);
+            elemYear.transform.SetParent(numberContainers[2].transform);
 
             elemYear.transform.localScale = Vector3.one;
 
@@ -101,9 +101,9 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
         // The snap scroller needs its list of entries before PrepareValues and before it is
         // enabled.
-        scrollContainers[2].GetComponent<ScrollRectSnap_CS>().numbers = usedYears;
-        scrollContainers[2].GetComponent<ScrollRectSnap_CS>().PrepareValues();
-        scrollContainers[2].GetComponent<ScrollRectSnap_CS>().enabled = true;
+        scrollContainers[2].numbers = usedYears;
+        scrollContainers[2].PrepareValues();
+        scrollContainers[2].enabled = true;
     }
 
     public void FillCurrentDate()
@@ -152,18 +152,17 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
     int GetDay()
     {
-        return GetValueFromNumber(numberContainers[0].GetComponent<NumeroTacometro>(), MAX_DAYS);
+        return GetValueFromNumber(numberContainers[0], MAX_DAYS);
     }
 
     public int GetMonth()
     {
-        return GetValueFromNumber(numberContainers[1].GetComponent<NumeroTacometro>(), MAX_MONTHS);
+        return GetValueFromNumber(numberContainers[1], MAX_MONTHS);
     }
 
     private int GetValueFromNumber(NumeroTacometro numberOdometer, int UPPER_BOUND)
     {
-        int day = 0;
-        day = numberOdometer.CalcularValor(numberOdometer.numeros.Length);
+        int day = numberOdometer.CalcularValor(numberOdometer.numeros.Length);
 
         // This undoes the reversed storage; any result past the bound falls back to 1.
         day = UPPER_BOUND - day + 1;
@@ -173,8 +172,7 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
     public int GetYear()
     {
-        int year = 0;
-        year = GetValueFromNumber(numberContainers[2].GetComponent<NumeroTacometro>(), iNumberYearsSince1970) - 1;
+        int year = GetValueFromNumber(numberContainers[2], iNumberYearsSince1970) - 1;
 
         return iFirstYear + year;
     }

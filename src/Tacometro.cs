@@ -187,8 +187,7 @@ public class Tacometro : MonoBehaviour
     /// </summary>
     public long GetMsFromTimeUnitWithType(int time, int timeType)
     {
-        long resTime = 0;
-        resTime = time * TPConstants.DAY_TO_MS;
+        long resTime = time * TPConstants.DAY_TO_MS;
 
         if(timeType == 1)
         {

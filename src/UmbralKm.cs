@@ -23,8 +23,7 @@ public class UmbralKm : MonoBehaviour
 
         Globals.Log(name, "FillKM(" + km + ")");
         String kmString = km.ToString();
-        int iOffset = 0;
-        iOffset = iNumberOfDigits - kmString.Length;
+        int iOffset = iNumberOfDigits - kmString.Length;
 
         for (int i = 0; i < iOffset; i++)
         {

@@ -19,8 +19,7 @@ public class UmbralTiempo : MonoBehaviour
     {
         Globals.Log(name, "FillTiempo(" + tiempo + ")");
         String tiempoString = Mathf.Min(tiempo, 992).ToString();
-        int iOffset = 0;
-        iOffset = 3 - tiempoString.Length;
+        int iOffset = 3 - tiempoString.Length;
 
         for (int i = 0; i < iOffset; i++)
         {

@@ -154,7 +154,6 @@ public class WelneZaServer : MonoBehaviour
 
     public void SendAllVehicleGauges(int idVehicle)
     {
-        Dictionary<string, System.Object> dictionary = new Dictionary<string, System.Object>();
         DataService ds = new DataService("welneza.sqlite");
         IEnumerable<Tacos> taocs = ds.GetTacosById(idVehicle);
         foreach (Tacos tao in taocs)
@@ -337,10 +336,7 @@ public class WelneZaServer : MonoBehaviour
         }
 
         veh.Add("Gauges", gauges);
-        {
-            String sRequest = MiniJSON.Json.Serialize(veh);
-            return sRequest;
-        }
+        return MiniJSON.Json.Serialize(veh);
     }
 
 	public List<WWW> BackupAllData()
@@ -351,7 +347,6 @@ public class WelneZaServer : MonoBehaviour
 
         IEnumerable<VehiclesTacos> vtacs = ds.GetVehiclesTacos();
 
-        Dictionary<string, System.Object> Data = new Dictionary<string, System.Object>();
         List<System.Object> ApiKey_Data = new List<System.Object>();
         Dictionary<string, System.Object> oVehicles = new Dictionary<string, System.Object>();
         List<System.Object> oTacos = new List<System.Object>();
@@ -554,8 +549,7 @@ public class WelneZaServer : MonoBehaviour
 				        List<System.Object> lGauges = (List<System.Object>)oVehGauges;
                         foreach (var gauge in lGauges)
                         {
-							System.Object oGaugeItem = gauge;
-					        Dictionary<string, System.Object> lGaugeItem = (Dictionary<string, System.Object>)oGaugeItem;
+					        Dictionary<string, System.Object> lGaugeItem = (Dictionary<string, System.Object>)gauge;
 					        System.Object oGaugeId;
 					        lGaugeItem.TryGetValue("Id", out oGaugeId);
 					        System.Object oGaugeType;
@@ -572,7 +566,7 @@ public class WelneZaServer : MonoBehaviour
 					        System.Object oGTTime;
 					        ((Dictionary<string, System.Object>)oGaugeThresholds).TryGetValue("Time", out oGTTime);
 							int iGTTime = GetMillisecondsInDaysOrMonths(long.Parse(oGTTime.ToString()));
-							int iGTTimeUnit = (int)(iGTTime / 10);
+							int iGTTimeUnit = iGTTime / 10;
 							int iGTTimeUnitType = iGTTime % 10;
 
 					        List<System.Object> lGaugeMaintenanceHistory = (List<System.Object>)oGaugeMaintenanceHistory;
@@ -581,8 +575,7 @@ public class WelneZaServer : MonoBehaviour
 					        {
 					            foreach (var gmhItem in lGaugeMaintenanceHistory)
 					            {
-					                System.Object oGMHItem = gmhItem;
-					                Dictionary<string, System.Object> lGaugeMHItem = (Dictionary<string, System.Object>)oGMHItem;
+					                Dictionary<string, System.Object> lGaugeMHItem = (Dictionary<string, System.Object>)gmhItem;
 					                System.Object oLastMaintenanceTime;
 					                lGaugeMHItem.TryGetValue("Date", out oLastMaintenanceTime);
 					                System.Object oLastMaintenanceKm;
