@@ -18,7 +18,7 @@ public class AltaAutoController : MonoBehaviour {
 
     private Image[] medidores;
 
-    private int tacoIndex;
+    private int imageIndex;
 
     private Vector2 startingPos;
 
@@ -29,7 +29,7 @@ public class AltaAutoController : MonoBehaviour {
     private int indexLeft;
     private int indexRight;
 
-    private InputField tacoName;
+    private InputField vehicleName;
     private Dashboard dashboard;
     private WelneZaServer TPServer;
     private InscriptionDateOdometer inscriptionDate;
@@ -105,7 +105,7 @@ public class AltaAutoController : MonoBehaviour {
         startingPos = container.localPosition;
         flechas = GameObject.FindGameObjectWithTag("Flechas").GetComponentsInChildren<Button>();
         medidores = container.GetComponentsInChildren<Image>();
-        tacoName = GameObject.FindGameObjectWithTag("Canvas").GetComponentInChildren<InputField>();
+        vehicleName = GameObject.FindGameObjectWithTag("Canvas").GetComponentInChildren<InputField>();
         TPServer = GameObject.FindGameObjectWithTag("Dashboard").GetComponent<WelneZaServer>();
         inscriptionDate = GameObject.FindGameObjectWithTag("InscriptionDate").GetComponent<InscriptionDateOdometer>();
     }
@@ -132,7 +132,7 @@ public class AltaAutoController : MonoBehaviour {
         DataService ds = new DataService("welneza.sqlite");
 
         // Stored image IDs are one-based, while the carousel index is zero-based.
-        int imgID = tacoIndex + 1;
+        int imgID = imageIndex + 1;
         string nombre = GameObject.FindGameObjectWithTag("Canvas").GetComponentInChildren<InputField>().text;
         long inscriptionDate = this.inscriptionDate.SaveDate();
 
@@ -145,7 +145,7 @@ public class AltaAutoController : MonoBehaviour {
     private void UpdateVehicle(int idVehicle){
         DataService ds = new DataService("welneza.sqlite");
 
-        int imgID = tacoIndex + 1;
+        int imgID = imageIndex + 1;
         string nombre = GameObject.FindGameObjectWithTag("Canvas").GetComponentInChildren<InputField>().text;
         long inscriptionDate = this.inscriptionDate.SaveDate();
 
@@ -160,7 +160,7 @@ public class AltaAutoController : MonoBehaviour {
         // The target x is the start minus the total number of steps taken times 202, counting full
         // laps through cicle. For example, with 4 images, cicle 1 and index 2, the target is start
         // - 6*202 = start - 1212. The container eases toward it at a rate set by speed.
-        container.localPosition = Vector2.Lerp(container.localPosition, new Vector2(startingPos.x - (tacoIndex + (medidores.Length) * cicle) * distElemen,container.localPosition.y), Time.deltaTime * speed);
+        container.localPosition = Vector2.Lerp(container.localPosition, new Vector2(startingPos.x - (imageIndex + (medidores.Length) * cicle) * distElemen,container.localPosition.y), Time.deltaTime * speed);
     }
 
     /// <summary>
@@ -170,22 +170,22 @@ public class AltaAutoController : MonoBehaviour {
     /// </summary>
     private void ChangeMedidor(bool right) {
         lerping = true;
-        bullets[tacoIndex].color = new Color32(53, 65, 81, 255);
+        bullets[imageIndex].color = new Color32(53, 65, 81, 255);
         if (right) { //Derecha
             // Moving right recycles the leftmost image. The very first right move skips this,
             // since the strip starts with images to the right of the selection.
             indexRight = MedidorMasDerIzq(false);
             if (!firstTime) { 
-                medidores[indexRight].transform.localPosition = new Vector2(medidores.Length * distElemen + medidores[indexRight].transform.localPosition.x, medidores[tacoIndex].transform.localPosition.y);
+                medidores[indexRight].transform.localPosition = new Vector2(medidores.Length * distElemen + medidores[indexRight].transform.localPosition.x, medidores[imageIndex].transform.localPosition.y);
             }
             else {
                 firstTime = false;
             }
-            if (tacoIndex < medidores.Length - 1) {
-                tacoIndex++;
+            if (imageIndex < medidores.Length - 1) {
+                imageIndex++;
             }
             else {
-                tacoIndex = 0;
+                imageIndex = 0;
                 // Wrapping past the last image counts a lap, so the container keeps moving right
                 // instead of sliding back to the start.
                 cicle++;
@@ -194,17 +194,17 @@ public class AltaAutoController : MonoBehaviour {
         else {//Izquierda
             // Moving left recycles the rightmost image to the left end.
             indexLeft = MedidorMasDerIzq(true);
-            medidores[indexLeft].transform.localPosition = new Vector2(-(medidores.Length * distElemen) + medidores[indexLeft].transform.localPosition.x, medidores[tacoIndex].transform.localPosition.y);
+            medidores[indexLeft].transform.localPosition = new Vector2(-(medidores.Length * distElemen) + medidores[indexLeft].transform.localPosition.x, medidores[imageIndex].transform.localPosition.y);
 
-            if (tacoIndex > 0) {
-                tacoIndex--;
+            if (imageIndex > 0) {
+                imageIndex--;
             }
             else {
-                tacoIndex = medidores.Length - 1;
+                imageIndex = medidores.Length - 1;
                 cicle--;
             }
         }
-        bullets[tacoIndex].color = new Color32(255, 255, 255, 255);
+        bullets[imageIndex].color = new Color32(255, 255, 255, 255);
     }
 
     /// <summary>
@@ -237,11 +237,11 @@ public class AltaAutoController : MonoBehaviour {
 
     private void modVehiculo(Auto vehMod) {
         // The saved image ID is one-based, so the carousel index is one less.
-        tacoIndex = vehMod.GetVehicleImageID()-1;
+        imageIndex = vehMod.GetVehicleImageID()-1;
         changeColor(vehMod.GetColor());
         // color holds the colour code for the top bar, not the car's own colour.
         SetColor((int)vehMod.GetColorAuto());
-        tacoName.text = vehMod.GetNombre();
+        vehicleName.text = vehMod.GetNombre();
     }
 
     private void changeColor(Color newColor) {

@@ -167,7 +167,7 @@ public class Dashboard : MonoBehaviour {
 
         iDbVehiclesCount = 0;
 		Globals.Log("Dashboard", "dbVehiclesCount()");
-		foreach (Vehicles taco in dbVehicles) {
+		foreach (Vehicles mVeh in dbVehicles) {
             iDbVehiclesCount++;
         }
 
@@ -490,7 +490,7 @@ public class Dashboard : MonoBehaviour {
 
         DataService ds = new DataService("welneza.sqlite");
         long currTime = Globals.TPDateTimeToMillisecondsNow();
-        int iTestMe = 0;
+        int iSecondsLeft = 0;
 
         if (!bNotificationScheduled)
         {
@@ -516,22 +516,22 @@ public class Dashboard : MonoBehaviour {
                 
                 if (!bNotificationScheduled)
                 {
-                    iTestMe = (int)(((Globals.GetMsFromTimeUnitWithType(mTaco.ThresholdTime, mTaco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING()) - (currTime - mTaco.LastThresholdTime)) / TPConstants.SECS_TO_MS);
+                    iSecondsLeft = (int)(((Globals.GetMsFromTimeUnitWithType(mTaco.ThresholdTime, mTaco.ThresholdTimeUnitType) / Globals.CHANGE_DAYS_TO_MINUTES_IF_DEBUGGING()) - (currTime - mTaco.LastThresholdTime)) / TPConstants.SECS_TO_MS);
 
-                    if (mTaco.ThresholdTime > 0 && iTestMe > 60)
+                    if (mTaco.ThresholdTime > 0 && iSecondsLeft > 60)
                     {
-                        if (iTestMe < iMinVehicleSecs)
+                        if (iSecondsLeft < iMinVehicleSecs)
                         {
-                            iMinVehicleSecs = iTestMe;
+                            iMinVehicleSecs = iSecondsLeft;
                             PlayerPrefs.SetInt("MinVehicleID", mTaco.IDVehicle);
                         }
                         if (Globals.isDebugging())
                         {
-                            LocalNotification.SendNotification(mTaco.IDTaco, iTestMe, "Dashboard | VehID: " + mTaco.IDVehicle, "Alerta de " + mTaco.Name);
+                            LocalNotification.SendNotification(mTaco.IDTaco, iSecondsLeft, "Dashboard | VehID: " + mTaco.IDVehicle, "Alerta de " + mTaco.Name);
                         }
                         else
                         {
-                            LocalNotification.SendNotification(mTaco.IDTaco, iTestMe, "welneza", "Hora de hacer un service!");
+                            LocalNotification.SendNotification(mTaco.IDTaco, iSecondsLeft, "welneza", "Hora de hacer un service!");
                         }
                     }
                 }
@@ -570,8 +570,8 @@ public class Dashboard : MonoBehaviour {
 
 		List<GameObject> taco = new List<GameObject>();
 
-		float fMarginY = fMarginMaintenance;
-		float fMarginX = -fMarginHeaderY;
+		float fMarginMaintenanceY = fMarginMaintenance;
+		float fMarginGaugeY = -fMarginHeaderY;
 		
 		foreach (GameObject objTaco in tacometros)
 		{
@@ -584,7 +584,7 @@ public class Dashboard : MonoBehaviour {
 
                 iIndVehicle = objTaco.GetComponent<Tacometro>().GetPosVehicle();
 				objTaco.GetComponentInChildren<Text>().text =  objTaco.GetComponent<Tacometro>().GetName();
-                objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginX);
+                objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginGaugeY);
 
 
                 GameObject objMantTaco = Instantiate(goTacoMantenimiento);
@@ -592,7 +592,7 @@ public class Dashboard : MonoBehaviour {
                 objMantTaco.GetComponentInChildren<Tacometro>().SetTacometro(objTaco.GetComponent<Tacometro>());
                 objMantTaco.transform.SetParent(GameObject.FindGameObjectWithTag("ContainerHice").transform);
                 objMantTaco.transform.localScale = new Vector3(1, 1, 1);
-                objMantTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginXMaint + (iIndVehicle * fMarginVehicle) : -fMarginXMaint + (iIndVehicle * fMarginVehicle), fMarginY);
+                objMantTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginXMaint + (iIndVehicle * fMarginVehicle) : -fMarginXMaint + (iIndVehicle * fMarginVehicle), fMarginMaintenanceY);
                 objMantTaco.GetComponentInChildren<Text>().text = objTaco.GetComponent<Tacometro>().GetName();
 
 				iRow++;
@@ -604,7 +604,7 @@ public class Dashboard : MonoBehaviour {
                 {
                     iIndVehicle++;
                 }
-				objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginX);
+				objTaco.transform.localPosition = new Vector2((CanvasCounter % 2 == 0) ? fMarginGaugeX + (iIndVehicle * fMarginVehicle) : -fMarginGaugeX + (iIndVehicle * fMarginVehicle), fMarginGaugeY);
 				iRows = (iRow+1)/2;
                 if (iRow+1 > 4)
                 {
@@ -623,8 +623,8 @@ public class Dashboard : MonoBehaviour {
                 }
                 heightsMaintenance[iIndVehicle] = (iRow > 4) ? -(fMarginMaintenance + fDistanceElemMaintenance * (iRows-3) + 525) : 500 ;
 
-                fMarginX = -fMarginHeaderY;
-                fMarginY = fMarginMaintenance;
+                fMarginGaugeY = -fMarginHeaderY;
+                fMarginMaintenanceY = fMarginMaintenance;
                 CanvasCounter = 0;
                 iRow = 0;
 				bRowToFull = true;
@@ -635,8 +635,8 @@ public class Dashboard : MonoBehaviour {
                 objTaco.GetComponent<Tacometro>().Animate(true);
             }
 			if (!bRowToFull) {
-				fMarginY -= ((CanvasCounter % 2 != 0) ? 0 : fDistanceElemMaintenance);
-				fMarginX -= ((CanvasCounter % 2 != 0) ? 0 : fGaugeHeight);
+				fMarginMaintenanceY -= ((CanvasCounter % 2 != 0) ? 0 : fDistanceElemMaintenance);
+				fMarginGaugeY -= ((CanvasCounter % 2 != 0) ? 0 : fGaugeHeight);
 			} else {
 				bRowToFull = false;
 			}

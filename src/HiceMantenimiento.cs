@@ -145,7 +145,7 @@ public class HiceMantenimiento : MonoBehaviour {
     {
         var dataService = new DataService("welneza.sqlite");
         bool sync = false;
-        int iMinKmSinceChange = int.MaxValue;
+        int iMinSecondsLeft = int.MaxValue;
         // A single timestamp is shared by every gauge serviced in this pass, so they all report
         // the same service time.
         long serviceTime = Globals.TPDateTimeToMillisecondsNow();
@@ -224,9 +224,9 @@ public class HiceMantenimiento : MonoBehaviour {
                 {
                     // This tracks the soonest due gauge, and MinVehicleID ends up holding its
                     // vehicle.
-                    if (secondsLeft < iMinKmSinceChange)
+                    if (secondsLeft < iMinSecondsLeft)
                     {
-                        iMinKmSinceChange = secondsLeft;
+                        iMinSecondsLeft = secondsLeft;
                         PlayerPrefs.SetInt("MinVehicleID", taco.IDVehicle);
                     }
 

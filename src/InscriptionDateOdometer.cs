@@ -10,7 +10,7 @@ public class InscriptionDateOdometer : MonoBehaviour {
     const int MAX_DAYS = 31;
     const int MAX_MONTHS = 12;
     const int NUMBER_YEAR = 2;
-    const float DICTANCE_BETWEEN_ELEMENTS = 100f;
+    const float DISTANCE_BETWEEN_ELEMENTS = 100f;
     public Sprite[] days;
     public Sprite[] months;
     public Sprite[] years;
@@ -92,7 +92,7 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
             elemYear.transform.localScale = Vector3.one;
 
-            elemYear.transform.localPosition = new Vector2(0, posYearY - (yearsNumberIndex) * DICTANCE_BETWEEN_ELEMENTS);
+            elemYear.transform.localPosition = new Vector2(0, posYearY - (yearsNumberIndex) * DISTANCE_BETWEEN_ELEMENTS);
 
             usedYears[yearsNumberIndex] = elemYear.GetComponent<Image>();
 
@@ -162,12 +162,12 @@ public class InscriptionDateOdometer : MonoBehaviour {
 
     private int GetValueFromNumber(NumeroTacometro numberOdometer, int UPPER_BOUND)
     {
-        int day = numberOdometer.CalcularValor(numberOdometer.numeros.Length);
+        int value = numberOdometer.CalcularValor(numberOdometer.numeros.Length);
 
         // This undoes the reversed storage; any result past the bound falls back to 1.
-        day = UPPER_BOUND - day + 1;
+        value = UPPER_BOUND - value + 1;
 
-        return (day <= UPPER_BOUND) ? day : 1;
+        return (value <= UPPER_BOUND) ? value : 1;
     }
 
     public int GetYear()

@@ -155,11 +155,11 @@ public class WelneZaServer : MonoBehaviour
     public void SendAllVehicleGauges(int idVehicle)
     {
         DataService ds = new DataService("welneza.sqlite");
-        IEnumerable<Tacos> taocs = ds.GetTacosById(idVehicle);
-        foreach (Tacos tao in taocs)
+        IEnumerable<Tacos> tacos = ds.GetTacosById(idVehicle);
+        foreach (Tacos taco in tacos)
         {
-            long time = Globals.GetMsFromTimeUnitWithType(tao.ThresholdTime, tao.ThresholdTimeUnitType);
-            SendGaugeCreate(tao.IDVehicle, tao.IDTaco, tao.Name, tao.ThresholdKm, time, tao.IDTacoImage);
+            long time = Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType);
+            SendGaugeCreate(taco.IDVehicle, taco.IDTaco, taco.Name, taco.ThresholdKm, time, taco.IDTacoImage);
         }
 
     }
@@ -273,7 +273,7 @@ public class WelneZaServer : MonoBehaviour
 
         Dictionary<string, System.Object> veh = new Dictionary<string, System.Object>();
         List<System.Object> gauges = new List<System.Object>();
-        Dictionary<string, System.Object> tao = new Dictionary<string, System.Object>();
+        Dictionary<string, System.Object> oTaco = new Dictionary<string, System.Object>();
 
         Vehicles currentVehicle = ds.GetVehicle(IDVehicle);
 
@@ -305,22 +305,22 @@ public class WelneZaServer : MonoBehaviour
 		veh.Add("Odometer", odometer);
 
         {
-            IEnumerable<Tacos> taocs = ds.GetTacosById(currentVehicle.IDVehicle);
-            foreach (Tacos tao_ in taocs)
+            IEnumerable<Tacos> tacos = ds.GetTacosById(currentVehicle.IDVehicle);
+            foreach (Tacos taco in tacos)
             {
-                tao = new Dictionary<string, System.Object>();
+                oTaco = new Dictionary<string, System.Object>();
 
-                tao.Add("Id", tao_.IDTaco);
-                tao.Add("Type", tao_.IDTacoImage);
-                tao.Add("Name", tao_.Name);
+                oTaco.Add("Id", taco.IDTaco);
+                oTaco.Add("Type", taco.IDTacoImage);
+                oTaco.Add("Name", taco.Name);
 
                 Dictionary<string, long> thresholds = new Dictionary<string, long>();
-                long time = Globals.GetMsFromTimeUnitWithType(tao_.ThresholdTime, tao_.ThresholdTimeUnitType);
-                thresholds.Add("Kilometers", tao_.ThresholdKm);
+                long time = Globals.GetMsFromTimeUnitWithType(taco.ThresholdTime, taco.ThresholdTimeUnitType);
+                thresholds.Add("Kilometers", taco.ThresholdKm);
                 thresholds.Add("Time", time); //In Milliseconds
 
-                tao.Add("Thresholds", thresholds);
-				IEnumerable<TacoServiceHistory> tacoServiceHistory = ds.GetTacoServiceHistory(tao_.IDTaco);
+                oTaco.Add("Thresholds", thresholds);
+				IEnumerable<TacoServiceHistory> tacoServiceHistory = ds.GetTacoServiceHistory(taco.IDTaco);
 				List<System.Object> lTacoMaintenanceHistory = new List<System.Object>();
 		        foreach (TacoServiceHistory tacoService in tacoServiceHistory)
 		        {
@@ -329,9 +329,9 @@ public class WelneZaServer : MonoBehaviour
 					tacoMaintenanceHistoryItem.Add("OdoCounter", tacoService.Km);
 					lTacoMaintenanceHistory.Add(tacoMaintenanceHistoryItem);
 				}
-                tao.Add("MaintenanceHistory", lTacoMaintenanceHistory);
+                oTaco.Add("MaintenanceHistory", lTacoMaintenanceHistory);
 
-                gauges.Add(tao);
+                gauges.Add(oTaco);
             }
         }
 
@@ -461,16 +461,16 @@ public class WelneZaServer : MonoBehaviour
         oPostData.Add("ApiKey", sSessionToken);
         oPostData.Add("LastSync", lastSync);
 
-        WWW str = POST("https://api.welneza.example/Sync", MiniJSON.Json.Serialize(oPostData));
-        yield return new WaitUntil(() => str != null && str.isDone);
+        WWW response = POST("https://api.welneza.example/Sync", MiniJSON.Json.Serialize(oPostData));
+        yield return new WaitUntil(() => response != null && response.isDone);
 
-        if (str.error != null)
+        if (response.error != null)
         {
-            sGetAllDataMessage = str.error;
+            sGetAllDataMessage = response.error;
         }
         else
         {
-            IDictionary<string, System.Object> oServerData = (IDictionary<string, System.Object>)MiniJSON.Json.Deserialize(str.text);
+            IDictionary<string, System.Object> oServerData = (IDictionary<string, System.Object>)MiniJSON.Json.Deserialize(response.text);
 
             System.Object oCode;
             oServerData.TryGetValue("Code", out oCode);
@@ -536,13 +536,13 @@ public class WelneZaServer : MonoBehaviour
 
 						foreach (var kmsHistoryElem in oOdometerHistoryArray)
 				        {
-				            System.Object o2;
+				            System.Object oDate;
 				            Dictionary<string, System.Object> lVehOdometerHistoryElem = (Dictionary<string, System.Object>)kmsHistoryElem;
-				            lVehOdometerHistoryElem.TryGetValue("Date", out o2);
-				            System.Object o3;
-				            lVehOdometerHistoryElem.TryGetValue("Value", out o3);
-							long lElemOdometerHistoryDate = Globals.ISO8601StringToMilliseconds(o2.ToString());
-							int iElemOdometerHistoryValue = int.Parse(o3.ToString());
+				            lVehOdometerHistoryElem.TryGetValue("Date", out oDate);
+				            System.Object oValue;
+				            lVehOdometerHistoryElem.TryGetValue("Value", out oValue);
+							long lElemOdometerHistoryDate = Globals.ISO8601StringToMilliseconds(oDate.ToString());
+							int iElemOdometerHistoryValue = int.Parse(oValue.ToString());
 							ds.CreateKmsHistoryFromServer(int.Parse(oVehID.ToString()), iElemOdometerHistoryValue, lElemOdometerHistoryDate);
 				        }
 
