@@ -26,8 +26,8 @@ public class Dashboard : MonoBehaviour {
 	const float fGaugeMarginY = 0;
     private float fMarginHeaderY = 200;
 
-	float[] heights = new float[5];
-    float[] heightsMaintenance = new float[5];
+	float[] heights = new float[MAX_VEHICLES];
+    float[] heightsMaintenance = new float[MAX_VEHICLES];
 
 	private Vector2 startPos;
     private int iRows = 1;
