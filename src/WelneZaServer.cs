@@ -273,7 +273,7 @@ public class WelneZaServer : MonoBehaviour
 
         Dictionary<string, System.Object> veh = new Dictionary<string, System.Object>();
         List<System.Object> gauges = new List<System.Object>();
-        Dictionary<string, System.Object> oTaco = new Dictionary<string, System.Object>();
+        Dictionary<string, System.Object> oTaco;
 
         Vehicles currentVehicle = ds.GetVehicle(IDVehicle);
 
